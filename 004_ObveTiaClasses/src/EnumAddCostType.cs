@@ -1,0 +1,11 @@
+namespace ObveTia.Classes
+{
+    /// <summary>
+    /// Whether an added cost is a stock item or a text-only remark.
+    /// </summary>
+    public enum EnumAddCostType
+    {
+        Item,
+        Remark
+    }
+}

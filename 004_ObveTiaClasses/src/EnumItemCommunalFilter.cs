@@ -1,0 +1,15 @@
+namespace ObveTia.Classes
+{
+    /// <summary>
+    /// Explicit 0 for no filter; the rest follow at 1 to 4 in order.
+    /// </summary>
+    public enum EnumItemCommunalFilter
+    {
+        // Items Categories Logic Combinations:
+        NoFilter = 0,
+        StandardOnly,
+        ChildOnly,
+        StandardAndChild,
+        CommunalParentOnly
+    }
+}

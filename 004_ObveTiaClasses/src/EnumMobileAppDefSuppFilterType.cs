@@ -1,0 +1,10 @@
+namespace ObveTia.Classes
+{
+    /// <summary>
+    /// Only one filter kind exists; its value is 0.
+    /// </summary>
+    public enum EnumMobileAppDefSuppFilterType
+    {
+        CategoryFilter
+    }
+}

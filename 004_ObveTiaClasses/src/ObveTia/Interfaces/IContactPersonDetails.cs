@@ -1,0 +1,10 @@
+namespace ObveTia.Interfaces
+{
+    /// <summary>
+    /// Common flag shared by every contact detail variant.
+    /// </summary>
+    public interface IContactPersonDetails
+    {
+        bool IsInactive { get; set; }
+    }
+}
