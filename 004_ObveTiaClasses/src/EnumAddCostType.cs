@@ -6,6 +6,10 @@ namespace ObveTia.Classes
     public enum EnumAddCostType
     {
         Item,
-        Remark
+        Remark,
+
+        // A charge of a rate (ReservationAdditionalCosts.Type): an item line.
+        Rate = Item,
+        OneTime = Item
     }
 }

@@ -11,6 +11,15 @@ namespace ObveTia.Classes
         DamageRepaired = 3,
         DamageBilled = 4,
         WorksOrderUpdated = 5,
-        WorksOrderCompleted = 6
+        WorksOrderCompleted = 6,
+
+        // The damage list filters' names (DamagesTable), which the route sends as these numbers.
+        None = AnyStatus,
+        Available = DamageRecorded,
+        Reserved = WorksOrderCreated,
+        Billable = DamageRepaired,
+        NonBillable = DamageBilled,
+        Billed = WorksOrderUpdated,
+        Unbilled = WorksOrderCompleted
     }
 }

@@ -10,6 +10,13 @@ namespace ObveTia.Classes
         StandardOnly,
         ChildOnly,
         StandardAndChild,
-        CommunalParentOnly
+        CommunalParentOnly,
+
+        // ItemTable's names for the same filters, which the route sends as these numbers.
+        Everything = NoFilter,
+        CommunalOnly2016 = StandardOnly,
+        CommunalOnly2015e = ChildOnly,
+        CommunalOnly = StandardAndChild,
+        Regular = CommunalParentOnly
     }
 }

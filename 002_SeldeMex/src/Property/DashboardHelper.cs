@@ -86,7 +86,7 @@ namespace SeldeMex.Property
 			// The cancel status character comes from BookingStatusHelper here. The
 			// UnitRepresentationChart overload and the lease-size query pass the literal "C"
 			// instead.
-			addParameter = new Parameter("@status", BookingStatusHelper.GetCharFromStatus(EnumBookingStatus.Cancel), SqlDbType.NVarChar);
+			addParameter = new Parameter("@status", BookingStatusHelper.GetCharFromStatus(EnumBookingStatus.Cancelled), SqlDbType.NVarChar);
 			parameters.Add(addParameter);
 
 			addParameter = new Parameter("@showOnGridValue", true, SqlDbType.Bit);
@@ -174,19 +174,19 @@ namespace SeldeMex.Property
 					// prior value.
 					switch (currentStatus)
 					{
-						case EnumBookingStatus.Cancel:
+						case EnumBookingStatus.Cancelled:
 							chartData.CanceledCount = recordCount;
 							break;
-						case EnumBookingStatus.Reserved:
+						case EnumBookingStatus.Provisional:
 							chartData.ReservedCount = recordCount;
 							break;
 						case EnumBookingStatus.Confirmed:
 							chartData.ConfirmedCount = recordCount;
 							break;
-						case EnumBookingStatus.Current:
+						case EnumBookingStatus.ResStart:
 							chartData.CurrentCount = recordCount;
 							break;
-						case EnumBookingStatus.Invoiced:
+						case EnumBookingStatus.ResEnd:
 							chartData.InvoicedCount = recordCount;
 							break;
 						case EnumBookingStatus.PartPaid:
@@ -195,7 +195,7 @@ namespace SeldeMex.Property
 						case EnumBookingStatus.Paid:
 							chartData.PaidCount = recordCount;
 							break;
-						case EnumBookingStatus.SuppPaid:
+						case EnumBookingStatus.SupplierPaid:
 							chartData.SuppPaidCount = recordCount;
 							break;
 					}

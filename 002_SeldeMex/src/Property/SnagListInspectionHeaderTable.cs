@@ -194,7 +194,7 @@ namespace SeldeMex.Property
                             // Item lines carry their area's SLAreaID as well as their own item ID,
                             // so each item can be tied back to the area line before it.
                             line = new SnagListInspectionLine();
-                            line.LineType = EnumSnagListInspectionLineType.Item;
+                            line.LineType = EnumSnagListInspectionLineType.AreaItem;
                             line.LineNumber = item.LineNumber;
                             line.LineText = item.ItemTitle;
                             line.AreaID = area.SLAreaID;

@@ -28,7 +28,7 @@ namespace SeldeMex.Relations
                     break;
                 case "Fax": correspondenceType = EnumCorrespondenceType.Fax;
                     break;
-                case "Sms": correspondenceType = EnumCorrespondenceType.Sms;
+                case "Sms": correspondenceType = EnumCorrespondenceType.SMS;
                     break;
             }
 
@@ -52,7 +52,7 @@ namespace SeldeMex.Relations
                     break;
                 case EnumCorrespondenceType.Fax: type = "Fax";
                     break;
-                case EnumCorrespondenceType.Sms: type = "Sms";
+                case EnumCorrespondenceType.SMS: type = "Sms";
                     break;
             }
 

@@ -210,7 +210,7 @@ namespace SeldeMex.Relations
                 if (dataTable.Rows.Count > 0)
                 {
                     // Load ActiveStateFilter cache if needed
-                    if (activeStateFilter != (int)EnumRelationsActiveStateFilter.Both)
+                    if (activeStateFilter != (int)EnumRelationsActiveStateFilter.All)
                     {
                         CacheProspectDetails();
                     }
@@ -247,7 +247,7 @@ namespace SeldeMex.Relations
                         }
 
                         // Check if record is valid with ActiveState filter
-                        if (recordValid && activeStateFilter != (int)EnumRelationsActiveStateFilter.Both)
+                        if (recordValid && activeStateFilter != (int)EnumRelationsActiveStateFilter.All)
                         {
                             recordValid = ActiveStateFilterValid(instance.Code.Trim(), (EnumRelationsActiveStateFilter)activeStateFilter);
                         }

@@ -120,13 +120,13 @@ namespace ObroFen.ControllersRelations
 
                                     switch ((EnumPersonType)personType)
                                     {
-                                        case EnumPersonType.Customers:
+                                        case EnumPersonType.Customer:
                                             corrModel.CustCode = personCode;
                                             break;
-                                        case EnumPersonType.Suppliers:
+                                        case EnumPersonType.Supplier:
                                             corrModel.SuppCode = personCode;
                                             break;
-                                        case EnumPersonType.Prospects:
+                                        case EnumPersonType.Prospect:
                                             corrModel.ProspCode = personCode;
                                             break;
                                     }
@@ -170,7 +170,7 @@ namespace ObroFen.ControllersRelations
                     EMAIL_ATTACHMENTS_SUB_DIRECTORY + "\\";
                 string attachmentFileName = "";
 
-                if (personType == (int)EnumPersonType.Prospects)
+                if (personType == (int)EnumPersonType.Prospect)
                     attachmentFileName = "PROSP";
 
                 attachmentFileName = attachmentFileName + id.ToString() + fileName + "." + fileExtension;

@@ -79,7 +79,7 @@ namespace ObroFen.ControllersRelations {
                     // The note is read from a file only for completed tasks flagged as file-backed
                     // with a non-empty file name; otherwise CompletedNote keeps whatever the table
                     // loaded.
-                    if (scheduledTaskModel.GetTaskStatus() == EnumScheduledTaskStatus.Complete &&
+                    if (scheduledTaskModel.GetTaskStatus() == EnumScheduledTaskStatus.Completed &&
                         scheduledTaskModel.CompletedNoteInFile && scheduledTaskModel.CompletedNoteFileName.Length > 0) {
 
                         // This assumes CorrespondencePath ends with a separator, because the
