@@ -78,7 +78,7 @@ namespace XeroDBContext.Classes
         private void CacheCustomerStatusLinkList()
         {
             PersonStatusLinkTable customerStatusTable = new PersonStatusLinkTable(EnumPersonType.CUSTOMER, _zalvoviaDataSet, _dbManager);
-            PersonStatusValueLinkModels customerStatusLinkList = customerStatusTable.GetAllPersonStatusLinks();
+            PersonStatusValueLinkModels customerStatusLinkList = customerStatusTable.GetAllPersonStatusLinks(false, "");
 
             _customerStatusLinkList = new List<PersonStatusValueLinkModel>();
 

@@ -63,7 +63,7 @@ namespace ObroFen.ControllersGeneral
                 {
                     // An interface value with no case here leaves the freshly constructed model
                     // unchanged. The caller then gets a response that was never set by any branch.
-                    switch (zalvoviaDataSet.ThirdPartyInterface)
+                    switch ((EnumThirdPartyInterface)zalvoviaDataSet.ThirdPartyInterface)
                     {
                         case EnumThirdPartyInterface.PastelAccounting:
                             // The Pastel Accounting path reads from the file path held on the
@@ -172,7 +172,7 @@ namespace ObroFen.ControllersGeneral
             {
                 if (!fromZalvovia)
                 {
-                    switch (zalvoviaDataSet.ThirdPartyInterface)
+                    switch ((EnumThirdPartyInterface)zalvoviaDataSet.ThirdPartyInterface)
                     {
                         case EnumThirdPartyInterface.PastelAccounting:
                             // The Pastel Accounting single-customer path opens the table without a
@@ -293,7 +293,7 @@ namespace ObroFen.ControllersGeneral
                 {
                     if (!toZalvovia)
                     {
-                        switch (zalvoviaDataSet.ThirdPartyInterface)
+                        switch ((EnumThirdPartyInterface)zalvoviaDataSet.ThirdPartyInterface)
                         {
                             // With Pastel Accounting nothing is saved, and the default
                             // ResponseStatus is returned unchanged.
@@ -379,7 +379,7 @@ namespace ObroFen.ControllersGeneral
                 {
                     if (!toZalvovia)
                     {
-                        switch (zalvoviaDataSet.ThirdPartyInterface)
+                        switch ((EnumThirdPartyInterface)zalvoviaDataSet.ThirdPartyInterface)
                         {
                             case EnumThirdPartyInterface.PastelAccounting:
                                 break;

@@ -24,7 +24,7 @@ namespace ObroFen.ControllersGeneral
                 {
                     // Only the Pastel interfaces are handled. For Xero no branch runs, and the
                     // empty model comes back with its default response.
-                    switch (zalvoviaDataSet.ThirdPartyInterface)
+                    switch ((EnumThirdPartyInterface)zalvoviaDataSet.ThirdPartyInterface)
                     {
                         case EnumThirdPartyInterface.PastelAccounting:
                             PastelDBContext.Classes.PastelSupplierCategoryTable pastelSupplierCategoryTable = new PastelDBContext.Classes.PastelSupplierCategoryTable(zalvoviaDataSet.PastelPath, false);
@@ -81,7 +81,7 @@ namespace ObroFen.ControllersGeneral
             {
                 if (!fromZalvovia)
                 {
-                    switch (zalvoviaDataSet.ThirdPartyInterface)
+                    switch ((EnumThirdPartyInterface)zalvoviaDataSet.ThirdPartyInterface)
                     {
                         case EnumThirdPartyInterface.PastelAccounting:
                             PastelDBContext.Classes.PastelSupplierCategoryTable pastelSupplierCategoryTable = new PastelDBContext.Classes.PastelSupplierCategoryTable(zalvoviaDataSet.PastelPath, false);
