@@ -11,6 +11,10 @@ namespace ObveTia.Classes
         Document = 3,
         FlaggedNote = 4,
         Fax = 5,
-        SMS = 6
+        SMS = 6,
+
+        // ProspectConverter's names: a flagged support note, and a record of no type (no file).
+        InternalSupport = FlaggedNote,
+        Blank = -1
     }
 }

@@ -6,6 +6,11 @@ namespace ObveTia.Classes
     public enum EnumDocumentLineType
     {
         InventoryItem,
-        Remark
+        Remark,
+
+        // The document tables' names of the same kinds, sent to the apps as these numbers.
+        Inventory = InventoryItem,
+        Normal = InventoryItem,
+        Comment = Remark
     }
 }

@@ -8,6 +8,17 @@ namespace ObveTia.Classes
         CustomerInvoice,
         CustomerCreditNote,
         SupplierInvoice,
-        SupplierDebitNote
+        SupplierDebitNote,
+
+        // The Pastel (PastelHistoryHeaderTable) and Evolution (EvolutionDocumentTable) names of the
+        // same types, which the document routes send as these numbers.
+        Customer_Invoice = CustomerInvoice,
+        SalesOrder = CustomerInvoice,
+        Customer_Credit_Note = CustomerCreditNote,
+        CreditNote = CustomerCreditNote,
+        Supplier_Invoice = SupplierInvoice,
+        PurchaseOrder = SupplierInvoice,
+        Supplier_Debit_Note = SupplierDebitNote,
+        ReturnToSupplier = SupplierDebitNote
     }
 }

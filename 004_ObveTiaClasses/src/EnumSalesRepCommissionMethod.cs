@@ -6,6 +6,12 @@ namespace ObveTia.Classes
     public enum EnumSalesRepCommissionMethod
     {
         GrossProfit,
-        Sales
+        Sales,
+
+        // The Pastel (ComMethod 0 / other) and Evolution (Method 1 / other) names, by position.
+        INCLVAT = GrossProfit,
+        EXCLVAT = Sales,
+        TargetCommissionAmounts = GrossProfit,
+        TargetCommissionPercentage = Sales
     }
 }

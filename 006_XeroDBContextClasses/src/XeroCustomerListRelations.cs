@@ -77,7 +77,7 @@ namespace XeroDBContext.Classes
         /// </summary>
         private void CacheCustomerStatusLinkList()
         {
-            PersonStatusLinkTable customerStatusTable = new PersonStatusLinkTable(EnumPersonType.CUSTOMER, _zalvoviaDataSet, _dbManager);
+            PersonStatusLinkTable customerStatusTable = new PersonStatusLinkTable(EnumPersonType.Customer, _zalvoviaDataSet, _dbManager);
             PersonStatusValueLinkModels customerStatusLinkList = customerStatusTable.GetAllPersonStatusLinks(false, "");
 
             _customerStatusLinkList = new List<PersonStatusValueLinkModel>();
@@ -102,7 +102,7 @@ namespace XeroDBContext.Classes
 
             if (customerDetails != null && customerDetails.CustomerDetailsRelationsInstance != null)
             {
-                if (activeStateFilter == EnumRelationsActiveStateFilter.tsrFilterActive)
+                if (activeStateFilter == EnumRelationsActiveStateFilter.ActiveOnly)
                 {
                     filterValid = !customerDetails.CustomerDetailsRelationsInstance.IsInactive;
                 }

@@ -89,7 +89,7 @@ namespace XeroDBContext.Classes
 
             if (supplierModel != null && supplierModel.SupplierDetailsRelationsInstance != null)
             {
-                if (activeStateFilter == EnumRelationsActiveStateFilter.ShowOnlyActive)
+                if (activeStateFilter == EnumRelationsActiveStateFilter.ActiveOnly)
                 {
                     isValid = !supplierModel.SupplierDetailsRelationsInstance.IsInactive;
                 }
@@ -398,7 +398,7 @@ namespace XeroDBContext.Classes
                 if (dt.Rows.Count > 0)
                 {
                     // Load supplier detail records used to determine the supplier active state.
-                    if (activeStateFilter != (int)EnumRelationsActiveStateFilter.ShowAll)
+                    if (activeStateFilter != (int)EnumRelationsActiveStateFilter.All)
                     {
                         CacheSupplierDetails();
                     }
@@ -443,7 +443,7 @@ namespace XeroDBContext.Classes
 
                             // Filters run in a fixed order and each runs only while the row still
                             // passes, so a row that fails early skips the later lookups.
-                            if (filterValid && activeStateFilter != (int) EnumRelationsActiveStateFilter.ShowAll)
+                            if (filterValid && activeStateFilter != (int) EnumRelationsActiveStateFilter.All)
                             {
                                 filterValid = ActiveStateFilterValid(supplierModel.Code.Trim(), (EnumRelationsActiveStateFilter) activeStateFilter);
                             }

@@ -284,6 +284,7 @@ namespace SeldeMex.Property
             List<Parameter> parameters = new List<Parameter>();
             Parameter param;
             param = new Parameter("contractID", contractID, SqlDbType.Int);
+            parameters.Add(param);
             this.ModifyRows(query, parameters);
         }
 
