@@ -1,4 +1,8 @@
+using System;
+using System.Collections;
 using System.Net;
+using System.Reflection;
+using System.Security.Claims;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -55,11 +59,20 @@ namespace ObroFen.Tests
         }
 
         [Fact]
-        public void AuthorizedRouteRefusesMissingOrMadeUpToken()
+        public void AuthorizedRouteRefusesMissingMadeUpOrExpiredToken()
         {
             Assert.Equal(HttpStatusCode.Unauthorized, _service.Client.GetAsync("api/novteldatasets/2/" + ServiceFixture.DeviceId).Result.StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, _service.Send(HttpMethod.Get, "api/novteldatasets/2/" + ServiceFixture.DeviceId,
                 token: "made-up-token").StatusCode);
+
+            // A token past its expiry: the host's token store is moved 21 minutes on for this token alone.
+            string token = (string)JObject.Parse(_service.RequestToken().Content.ReadAsStringAsync().Result)["access_token"];
+            var tokens = (IDictionary)typeof(Microsoft.Owin.PathString).Assembly.GetType("Microsoft.Owin.Security.OAuth.TokenStore")
+                .GetField("tokens", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            var entry = (Tuple<ClaimsIdentity, DateTime>)tokens[token];
+            tokens[token] = Tuple.Create(entry.Item1, entry.Item2.AddMinutes(-21));
+            Assert.Equal(HttpStatusCode.Unauthorized, _service.Send(HttpMethod.Get, "api/novteldatasets/2/" + ServiceFixture.DeviceId,
+                token: token).StatusCode);
         }
     }
 }
