@@ -8,6 +8,8 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Sockets;
+using System.Text;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -152,7 +154,14 @@ namespace ObroFen.Tests
         }
 
         /// <summary>GET with the test device's token; the JSON answer.</summary>
-        public JToken Get(string path) => JToken.Parse(Send(HttpMethod.Get, path).Content.ReadAsStringAsync().Result);
+        public JToken Get(string path) => Call(HttpMethod.Get, path);
+
+        /// <summary>A call with the test device's token and, if given, a JSON body; the JSON answer.</summary>
+        public JToken Call(HttpMethod method, string path, object body = null)
+        {
+            HttpContent content = body == null ? null : new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+            return JToken.Parse(Send(method, path, content).Content.ReadAsStringAsync().Result);
+        }
 
         public void Dispose()
         {
