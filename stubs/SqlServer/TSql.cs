@@ -373,6 +373,7 @@ static class TSql
             o.Add(x);
         }
         if (o[0].Is("CREATE")) o = Create(o);
+        Compound(o);
         Top(o);
         Output(o);
         return string.Concat(o);
@@ -382,6 +383,22 @@ static class TSql
     {
         bool Text(Tok x) => x.Kind == 'p' && textParams.Contains(x.Text);
         return a.Kind == 's' || b.Kind == 's' || Text(a) && Text(b);
+    }
+
+    /// <summary>UNION [ALL] (SELECT ...) → UNION [ALL] SELECT ...: SQLite takes no parentheses around a compound's member.</summary>
+    static void Compound(List<Tok> t)
+    {
+        for (int i = 0; i + 2 < t.Count; i++)
+        {
+            if (!t[i].Is("UNION", "EXCEPT", "INTERSECT")) continue;
+            int open = t[i + 1].Is("ALL") ? i + 2 : i + 1;
+            if (open + 1 >= t.Count || t[open].Text != "(" || !t[open + 1].Is("SELECT")) continue;
+            int close = PastClose(t, open) - 1;
+            if (close >= t.Count || t[close].Text != ")") continue;
+            t.RemoveAt(close);
+            t[open + 1].Pre = t[open].Pre;
+            t.RemoveAt(open);
+        }
     }
 
     /// <summary>SELECT [DISTINCT] TOP n / TOP (n) ... → SELECT ... LIMIT n, at the end of that SELECT's scope.</summary>
