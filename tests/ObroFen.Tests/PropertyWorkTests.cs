@@ -80,6 +80,10 @@ namespace ObroFen.Tests
             Assert.Equal(new[] { "2024-01-15|2024-01-31", "2024-02-01|2024-02-29", "2024-03-01|2024-03-10" }, Rows("PROP2OA",
                 "SELECT ArrivalDate, DepartureDate FROM Bookings WHERE ContractID = @p0 AND ClientCode = 'ONE001' AND ItemPrice = 4500 " +
                 "ORDER BY BookingNumber", contractID));
+
+            // Its bookings now hold the room.
+            answer = _service.Call(HttpMethod.Post, "api/oapp/PROP2OA", new { ExistingCustomerCode = "ONE001", RoomCode = "R101", ContractStartDate = "20240301", ContractEndDate = "20240430" });
+            Assert.Equal("Room 'R101' is no longer available.", (string)answer["ResponseError"]);
         }
 
         [Fact]
@@ -100,19 +104,27 @@ namespace ObroFen.Tests
                 "SELECT ArrivalDate, DepartureDate, ClientDescription FROM Bookings WHERE ContractID = @p0 AND ItemCode = 'R201'", (int)answer["NewRecordID"]));
 
             // A prospect of a Relations dataset becomes a customer of its Pastel company; its contact and correspondence
-            // move to the customer, the note's file is copied under the new record and the original backed up.
+            // move to the customer: each file is copied under the new record and the original backed up, an e-mail's
+            // attachment too, and a flagged note points at the new record of the one it flagged.
             string relationsPastel = Path.Combine(_service.DataFolder, "pastel_PROP2RL");
             Directory.CreateDirectory(relationsPastel);
             _service.CreateDataSet("PROP2RL", 2, 0, true, relationsPastel);
             string mail = Path.Combine(_service.DataFolder, "corr_PROP2RL", "Mail");
-            Directory.CreateDirectory(mail);
+            Directory.CreateDirectory(Path.Combine(mail, "Attachments"));
             File.WriteAllText(Path.Combine(mail, "PROSP1PRO1.txt"), "first call");
-            _service.Sql("DS_PROP2RL", "INSERT INTO Users (Id, Username, Name) VALUES (7, 'Zalvovia', 'System')");
-            _service.Sql("DS_PROP2RL", "INSERT INTO ProspectMaster (Number, Description, Address1, CellPhone, Email) VALUES ('PRO1', 'Prospect One', '9 Hill St', '0831112222', 'p1@x.com')");
-            _service.Sql("DS_PROP2RL", "INSERT INTO ProspectDetails (ProspCode, IdNumber, Website, FlagedUser) VALUES ('PRO1', '8001015009087', 'p1.example', 'b, a')");
-            _service.Sql("DS_PROP2RL", "INSERT INTO AdditionalEmailProspects (Email, Person, ProspCode, [Default]) VALUES ('mom@x.com', 'Mom', 'PRO1', 1)");
-            _service.Sql("DS_PROP2RL", "INSERT INTO ProspectCorrespondence ([Date], [Time], [Type], [Subject], ProspCode, Employee, [FileName]) " +
-                "VALUES ('2024-02-01', '2024-02-01 10:00:00.000', 'Note', 'First call', 'PRO1', 'Ann', 'PROSP1PRO1.txt')");
+            File.WriteAllText(Path.Combine(mail, "PROSP2PRO1.txt"), "ann@x.com**\np1@x.com**\n**\nQuote**\nquote.pdf**\nPlease find the quote.");
+            File.WriteAllText(Path.Combine(mail, "Attachments", "PROSP2quote.pdf"), "pdf");
+            string ds = "DS_PROP2RL";
+            _service.Sql(ds, "INSERT INTO Users (Id, Username, Name) VALUES (7, 'Zalvovia', 'System')");
+            _service.Sql(ds, "INSERT INTO ProspectMaster (Number, Description, Address1, CellPhone, Email) VALUES ('PRO1', 'Prospect One', '9 Hill St', '0831112222', 'p1@x.com')");
+            _service.Sql(ds, "INSERT INTO ProspectDetails (ProspCode, IdNumber, Website, FlagedUser) VALUES ('PRO1', '8001015009087', 'p1.example', 'b, a')");
+            _service.Sql(ds, "INSERT INTO AdditionalEmailProspects (Email, Person, ProspCode, [Default]) VALUES ('mom@x.com', 'Mom', 'PRO1', 1)");
+            _service.Sql(ds, "INSERT INTO Correspondence ([Type], [Subject], CustomerId) VALUES ('Note', 'Another customer', 'OTHER')");
+            const string corr = "INSERT INTO ProspectCorrespondence ([Date], [Time], [Type], [Subject], ProspCode, Employee, [FileName], FlagedUser, FlaggedItemId) " +
+                "VALUES ('2024-02-01', '2024-02-01 10:00:00.000', @p0, @p1, 'PRO1', 'Ann', @p2, @p3, @p4)";
+            _service.Sql(ds, corr, "Note", "First call", "PROSP1PRO1.txt", null, null);
+            _service.Sql(ds, corr, "Email", "Quote", "PROSP2PRO1.txt", null, null);
+            _service.Sql(ds, corr, "Flagged Note", "Flagged Prospect Note: send quote", "", "Ann", "2");
 
             answer = _service.Call(HttpMethod.Post, "api/oapp/PROP2OB", new
             {
@@ -125,14 +137,16 @@ namespace ObroFen.Tests
             Assert.Equal("Prospect One", (string)JArray.Parse(File.ReadAllText(Path.Combine(relationsPastel, "Customers.json"))).Single()["Description"]);
             Assert.Equal(new[] { "8001015009087|p1.example|a,b|7" }, Rows("PROP2RL", "SELECT IdNumber, Website, FlagedUser, FirstContactUserId FROM CustomerDetails WHERE CustCode = 'PRO1'"));
             Assert.Equal(new[] { "mom@x.com|Mom|True" }, Rows("PROP2RL", "SELECT Email, Person, [Default] FROM AdditionalEmail WHERE Cust = 1 AND LinkCode = 'PRO1'"));
-            string[] correspondence = Rows("PROP2RL", "SELECT Number, [Subject], [FileName] FROM Correspondence WHERE CustomerId = 'PRO1'");
-            string newID = correspondence.Single().Split('|')[0];
-            Assert.Equal(newID + "|First call|" + newID + "PRO1.txt", correspondence.Single());
-            Assert.Equal("first call", File.ReadAllText(Path.Combine(mail, newID + "PRO1.txt")));
-            Assert.False(File.Exists(Path.Combine(mail, "PROSP1PRO1.txt")));
-            Assert.Equal("first call", File.ReadAllText(Directory.GetFiles(Path.Combine(mail, "ProspectBackup"), "PROSP1PRO1.txt", SearchOption.AllDirectories).Single()));
+            Assert.Equal(new[] { "2|Note|First call|2PRO1.txt|", "3|Email|Quote|3PRO1.txt|", "4|Flagged Note|Flagged Customer Note: send quote|4PRO1.txt|3" },
+                Rows("PROP2RL", "SELECT Number, [Type], [Subject], [FileName], FlaggedItemId FROM Correspondence WHERE CustomerId = 'PRO1' ORDER BY Number"));
+            Assert.Equal("first call", File.ReadAllText(Path.Combine(mail, "2PRO1.txt")));
+            Assert.Equal("pdf", File.ReadAllText(Path.Combine(mail, "Attachments", "3quote.pdf")));
+            string backup = Directory.GetDirectories(Path.Combine(mail, "ProspectBackup")).Single();
+            Assert.Equal(new[] { "PROSP1PRO1.txt", "PROSP2PRO1.txt", "PROSP2quote.pdf" }, Directory.GetFiles(backup).Select(Path.GetFileName).OrderBy(f => f));
+            Assert.Equal(new[] { "2PRO1.txt", "3PRO1.txt" }, Directory.GetFiles(mail).Select(Path.GetFileName).OrderBy(f => f));
             Assert.Equal(new[] { "PRO1|PRO1|7" }, Rows("PROP2RL", "SELECT SourceProspCode, DestPersonCode, UserID FROM ProspConversionLogs"));
-            Assert.Equal(new[] { "1|" + newID + "|True|True" }, Rows("PROP2RL", "SELECT SourceProspCorrID, DestCorrID, FileBackupSuccess, FileTransferSuccess FROM ProspConversionCorrLogs"));
+            Assert.Equal(new[] { "1|2|True|True", "2|3|True|True", "3|4|False|False" },
+                Rows("PROP2RL", "SELECT SourceProspCorrID, DestCorrID, FileBackupSuccess, FileTransferSuccess FROM ProspConversionCorrLogs ORDER BY SourceProspCorrID"));
             Assert.Equal(0, Convert.ToInt32(_service.Sql("DS_PROP2RL", "SELECT COUNT(*) FROM ProspectMaster")));
             Assert.Equal(0, Convert.ToInt32(_service.Sql("DS_PROP2RL", "SELECT COUNT(*) FROM ProspectCorrespondence")));
         }
@@ -315,6 +329,137 @@ namespace ObroFen.Tests
             Assert.Empty(Rows("PROP2DR", "SELECT * FROM Damages WHERE Number = @p0", recorded));
             Assert.Equal("Only Recorded damages can be deleted.", (string)_service.Call(HttpMethod.Delete, $"api/damages/PROP2DR/R1/{withWorkOrder}/")["ResponseError"]);
             Assert.Equal("Damage with number 99 not found.", (string)_service.Call(HttpMethod.Delete, "api/damages/PROP2DR/R1/99/")["ResponseError"]);
+        }
+
+        /// <summary>Room R1 in snag-list category 5 with layout 3 (Kitchen: Sink, Stove; Bathroom: Bath), let to SMI001 today.</summary>
+        private void SnagListRoom(string code)
+        {
+            string pastelPath = PropertyDataSet(code);
+            string ds = "DS_" + code;
+            File.WriteAllText(Path.Combine(pastelPath, "Customers.json"), "[{\"Code\":\"SMI001\",\"Description\":\"Smith, J\"}]");
+            _service.Sql(ds, "INSERT INTO Item (Code, Description, SnagListPropertyCategoryID) VALUES ('R1', 'Room 1', 5)");
+            _service.Sql(ds, "INSERT INTO SnagListPropertyCategories (ID, CategoryName, SLLayoutID) VALUES (5, 'Single room', 3)");
+            _service.Sql(ds, "INSERT INTO SnagListLayouts (SLLayoutID, HeaderText, OptionOneTitle, OptionTwoTitle) VALUES (3, 'Move-in check', 'Good', 'Damaged')");
+            _service.Sql(ds, "INSERT INTO SnagListAreas (SLAreaID, AreaTitle, SLLayoutID) VALUES (10, 'Kitchen', 3), (11, 'Bathroom', 3), (12, 'Other layout', 4)");
+            _service.Sql(ds, "INSERT INTO SnagListAreaItems (SLAItemID, ItemTitle, SLAreaID) VALUES (100, 'Sink', 10), (101, 'Stove', 10), (102, 'Bath', 11)");
+            _service.Sql(ds, "INSERT INTO Contracts (Id, CustomerCode, DateStart, DateEnd) VALUES (1, 'SMI001', @p0, @p1)", DateTime.Today.AddDays(-10), DateTime.Today.AddDays(100));
+            _service.Sql(ds, "INSERT INTO ContractItems (ContractID, ItemCode) VALUES (1, 'R1')");
+        }
+
+        private static string Lines(JToken inspection) =>
+            string.Join(",", inspection["SnagListInspectionLines"].Select(l => $"{l["LineType"]}:{l["AreaID"]}:{l["AreaItemID"]}:{l["LineNumber"]}:{l["LineText"]}"));
+
+        [Fact]
+        public void SnagListLayoutsAndNewInspectionTemplate()
+        {
+            SnagListRoom("PROP2SL");
+
+            JToken layout = _service.Get("api/snaglists/GetSnagListLayoutByID/PROP2SL/3/");
+            Assert.Equal("Move-in check|Good|Damaged", $"{layout["HeaderText"]}|{layout["OptionOneTitle"]}|{layout["OptionTwoTitle"]}");
+            Assert.Equal("1 Kitchen: 1 Sink, 2 Stove; 2 Bathroom: 1 Bath", string.Join("; ", layout["SnagListAreas"].Select(a =>
+                $"{a["AreaNumber"]} {a["AreaTitle"]}: " + string.Join(", ", a["SnagListAreaItems"].Select(i => $"{i["LineNumber"]} {i["ItemTitle"]}")))));
+
+            Assert.Equal(layout.ToString(), _service.Get("api/snaglists/GetPropertySnagListLayout/PROP2SL/R1/").ToString());
+
+            JToken inspection = _service.Get("api/snaglists/GetNewSnagListInspection/PROP2SL/R1/");
+            Assert.True((bool)inspection["Response"]["RequestSuccessful"], inspection.ToString());
+            Assert.Equal("0|3|1|R1|SMI001|Smith, J|Move-in check", string.Join("|", new[] { "SnagListInspectionID", "SnagListLayoutID", "ContractID",
+                "ItemCode", "TenantCode", "TenantDescription", "HeaderText" }.Select(f => (string)inspection[f])));
+            Assert.Equal(DateTime.Today.AddDays(-10), (DateTime)inspection["OccupationDate"]);
+            Assert.Equal("1:10:0:1:Kitchen,2:10:100:1:Sink,2:10:101:2:Stove,1:11:0:2:Bathroom,2:11:102:1:Bath", Lines(inspection));
+
+            // An item outside any category has no layout.
+            _service.Sql("DS_PROP2SL", "INSERT INTO Item (Code, Description) VALUES ('R2', 'Room 2')");
+            Assert.Equal("Item with code 'R2' does not belong to a Snag List Property Category.",
+                (string)_service.Get("api/snaglists/GetNewSnagListInspection/PROP2SL/R2/")["Response"]["ResponseError"]);
+        }
+
+        [Fact]
+        public void SnagListInspectionsCreateGetListUpdateDelete()
+        {
+            SnagListRoom("PROP2SI");
+            JObject inspection = (JObject)_service.Get("api/snaglists/GetNewSnagListInspection/PROP2SI/R1/");
+            inspection["DateCreated"] = "2024-05-02T00:00:00";
+
+            JToken answer = _service.Call(HttpMethod.Post, "api/snaglists/PROP2SI/", inspection);
+            Assert.True((bool)answer["RequestSuccessful"], answer.ToString());
+            int id = (int)answer["NewRecordID"];
+
+            JToken saved = _service.Get($"api/snaglists/PROP2SI/{id}/true");
+            Assert.Equal($"{id}|1|SMI001|Smith, J|False", $"{saved["SnagListInspectionID"]}|{saved["ContractID"]}|{saved["TenantCode"]}|{saved["TenantDescription"]}|{saved["Completed"]}");
+            Assert.Equal(Lines(inspection), Lines(saved));
+
+            // The date range takes inspections created within it, newest first.
+            inspection["DateCreated"] = "2024-06-01T00:00:00";
+            int later = (int)_service.Call(HttpMethod.Post, "api/snaglists/PROP2SI/", inspection)["NewRecordID"];
+            JToken listed = _service.Get("api/snaglists/GetSnagListInspectionsByDate/PROP2SI/R1/20240501/20240630/false/");
+            Assert.Equal($"{later}:SMI001,{id}:SMI001", string.Join(",", listed["SnagListInspectionHeaders"].Select(h => $"{h["SnagListInspectionID"]}:{h["TenantCode"]}")));
+            Assert.Equal($"{id}", string.Join(",", _service.Get("api/snaglists/GetSnagListInspectionsByDate/PROP2SI/R1/20240501/20240531/false/")
+                ["SnagListInspectionHeaders"].Select(h => (string)h["SnagListInspectionID"])));
+
+            // Update a line's answer, then delete the other inspection.
+            JObject edited = (JObject)saved;
+            edited["SnagListInspectionLines"][1]["OptionSelected"] = 2;
+            edited["SnagListInspectionLines"][1]["Remarks"] = "Chipped";
+            Assert.True((bool)_service.Call(HttpMethod.Put, $"api/snaglists/PROP2SI/{id}", edited)["RequestSuccessful"]);
+            Assert.Equal(new[] { "2|Chipped" }, Rows("PROP2SI", "SELECT OptionSelected, Remarks FROM SnagListInspectionLines WHERE SnagListInspectionID = @p0 AND Remarks <> ''", id));
+            Assert.Equal(5, Rows("PROP2SI", "SELECT * FROM SnagListInspectionLines WHERE SnagListInspectionID = @p0", id).Length);
+
+            Assert.True((bool)_service.Call(HttpMethod.Delete, $"api/snaglists/PROP2SI/{later}")["RequestSuccessful"]);
+            Assert.Empty(Rows("PROP2SI", "SELECT * FROM SnagListInspectionLines WHERE SnagListInspectionID = @p0", later));
+
+            // Once completed, neither update nor delete is allowed.
+            edited["Completed"] = true;
+            Assert.True((bool)_service.Call(HttpMethod.Put, $"api/snaglists/PROP2SI/{id}", edited)["RequestSuccessful"]);
+            string refusal = $"Snag List Inspection with ID {id} has been completed and cannot be edited.";
+            edited["Completed"] = false;
+            Assert.Equal(refusal, (string)_service.Call(HttpMethod.Put, $"api/snaglists/PROP2SI/{id}", edited)["ResponseError"]);
+            Assert.Equal(refusal, (string)_service.Call(HttpMethod.Delete, $"api/snaglists/PROP2SI/{id}")["ResponseError"]);
+            Assert.Equal(true, _service.Sql("DS_PROP2SI", "SELECT Completed FROM SnagListInspectionHeader WHERE SnagListInspectionID = @p0", id));
+        }
+
+        [Fact]
+        public void DamagePhotosUploadGetListDelete()
+        {
+            PropertyDataSet("PROP2PH");
+            byte[] first = { 0xFF, 0xD8, 1, 2, 3 }, second = { 0xFF, 0xD8, 9, 8 };
+            var upload = new MultipartFormDataContent
+            {
+                { new ByteArrayContent(first), "photo", "d1-a.jpg" },
+                { new ByteArrayContent(second), "photo", "d1-b.jpg" }
+            };
+
+            JToken answer = JToken.Parse(_service.Send(HttpMethod.Post, "api/damagephotos/PROP2PH/g-1", upload).Content.ReadAsStringAsync().Result);
+            Assert.True((bool)answer["RequestSuccessful"], answer.ToString());
+            _service.Sql("DS_PROP2PH", "INSERT INTO DamagePhotos (DamageGUID, [FileName], ImageData) VALUES ('g-2', 'd2-a.jpg', @p0)", new byte[] { 7 });
+
+            // The image is served without a token.
+            HttpResponseMessage image = _service.Client.GetAsync("api/damagephotos/PROP2PH/g-1/d1-b").Result;
+            Assert.Equal("image/jpg", image.Content.Headers.ContentType.MediaType);
+            Assert.Equal(second, image.Content.ReadAsByteArrayAsync().Result);
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, _service.Client.GetAsync("api/damagephotos/PROP2PH/g-1/d2-a").Result.StatusCode);
+
+            string Listed(string guid) => string.Join(",", _service.Get($"api/damagephotos/GetDamagePhotosInfoList/PROP2PH/{guid}/")["DamagePhotoInfoList"]
+                .Select(p => $"{p["DamageGUID"]}:{p["FileName"]}:{p["ImageData"]}"));
+            Assert.Equal("g-1:d1-a.jpg:,g-1:d1-b.jpg:", Listed("g-1"));
+
+            Assert.True((bool)_service.Call(HttpMethod.Delete, "api/damagephotos/PROP2PH/d1-a")["RequestSuccessful"]);
+            Assert.Equal("g-1:d1-b.jpg:", Listed("g-1"));
+            Assert.Equal("g-2:d2-a.jpg:", Listed("g-2"));
+        }
+
+        [Fact]
+        public void PropertyWorkRefusedForDataSetWithoutZalvoviaSoftware()
+        {
+            PropertyDataSet("PROP2NZ", usesZalvovia: false);
+            const string refusal = "Dataset does not use Zalvovia Software.";
+
+            Assert.Equal(refusal, (string)_service.Get("api/workorders/PROP2NZ/1/true")["Response"]["ResponseError"]);
+            Assert.Equal(refusal, (string)_service.Get("api/snaglists/GetSnagListLayoutByID/PROP2NZ/3/")["Response"]["ResponseError"]);
+            Assert.Equal(refusal, (string)_service.Get("api/damages/PROP2NZ/0/R1")["Response"]["ResponseError"]);
+            Assert.Equal(refusal, (string)_service.Get("api/damagephotos/GetDamagePhotosInfoList/PROP2NZ/g-1/")["Response"]["ResponseError"]);
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, _service.Client.GetAsync("api/damagephotos/PROP2NZ/g-1/d1").Result.StatusCode);
+            Assert.Equal("Dataset does not exist.", (string)_service.Get("api/damages/GetDamageRecordOnly/NOSUCHDS/1/")["Response"]["ResponseError"]);
         }
     }
 }
