@@ -54,6 +54,7 @@ namespace XeroDBContext.Classes
             LoadPhoneNumber(EnumXeroContactPhoneNumberType.Telephone, xeroContact, supplierModel);
             LoadPhoneNumber(EnumXeroContactPhoneNumberType.Fax, xeroContact, supplierModel);
             LoadPhoneNumber(EnumXeroContactPhoneNumberType.Cellphone, xeroContact, supplierModel);
+            supplierModel.XeroContactGroupLinks = xeroContact.ContactGroupLinks.Select(l => l.XeroContactGroupID).ToList();
 
             return supplierModel;
         }

@@ -114,8 +114,6 @@ namespace XeroDBContext.Classes
                     supplierModel.XeroSupplierCategoryInstances = new List<SupplierCategoryModel>();
                     foreach (SupplierCategoryModel supplierCategoryModel in supplierModels.SupplierCategoryModelList)
                     {
-                        // Assumes XeroContactGroupLinks is never null, which holds for suppliers
-                        // built by the relations list.
                         if (supplierModel.XeroContactGroupLinks.Contains(supplierCategoryModel.XeroContactGroupID))
                         {
                             supplierModel.XeroSupplierCategoryInstances.Add(supplierCategoryModel);

@@ -51,7 +51,7 @@ namespace ObroFen.Classes
             var zalvoviaEvoConnInfoTable = new EvoConnInfoTable();
             var evoConnInfo = zalvoviaEvoConnInfoTable.GetByZalvoviaDataSetID(zalvoviaDataSet.ZalvoviaDataSetID);
 
-            var pastelEvoSetting = new PastelEvoSetting();
+            var pastelEvoSetting = new PastelEvoSetting() { Response = new ResponseStatus() };
 
             // An ID of 0 is treated as "no row found". The default setting is then returned
             // without the success flag set here.

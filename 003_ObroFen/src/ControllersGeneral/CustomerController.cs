@@ -199,10 +199,8 @@ namespace ObroFen.ControllersGeneral
                             }
                             break;
                         case EnumThirdPartyInterface.Xero:
-                            // Response is used without being assigned, so this line relies on the
-                            // new CustomerModel already having a Response instance.
                             // RequestSuccessful is not set here.
-                            customerModel.Response.ResponseError = "Getting individual customers is not supported with the Xero interface.";
+                            customerModel.Response = new ObveTia.Classes.ResponseStatus() { ResponseError = "Getting individual customers is not supported with the Xero interface." };
                             break;
                     }
                 }

@@ -244,9 +244,8 @@ namespace ObroFen.ControllersGeneral
                             break;
 
                         case EnumThirdPartyInterface.Xero:
-                            // Xero reports an error in the response instead of throwing. This
-                            // writes into the Response object of the new SupplierModel.
-                            supplierModel.Response.ResponseError = "Getting individual suppliers is not supported with the Xero interface.";
+                            // Xero reports an error in the response instead of throwing.
+                            supplierModel.Response = new ResponseStatus() { ResponseError = "Getting individual suppliers is not supported with the Xero interface." };
                             break;
                     }
                 }
