@@ -1250,7 +1250,11 @@ namespace EvolutionDBContext.Classes
             ObveTia.Classes.ResponseStatus responseStatus = new ObveTia.Classes.ResponseStatus();
 
             // Decide whether to edit or add a new customer:
-            if (customerModel.Code.Length > 0) // Editing existing customer
+            if (!EvolutionSDKConnected)
+            {
+                responseStatus.ResponseError = EVOLUTION_SDK_CONNECTION_ERROR + EvolutionSDKConnectionError;
+            }
+            else if (customerModel.Code.Length > 0) // Editing existing customer
             {
                 try
                 {

@@ -1179,7 +1179,11 @@ namespace EvolutionDBContext.Classes
             // An empty model Code means a new supplier is created under the code parameter.
             // Otherwise the existing supplier is loaded by that same code parameter, not by the
             // model's Code.
-            if (supplierModel.Code.Length > 0)
+            if (!EvolutionSDKConnected)
+            {
+                response.ResponseError = EVOLUTION_SDK_CONNECTION_ERROR + EvolutionSDKConnectionError;
+            }
+            else if (supplierModel.Code.Length > 0)
             {
                 try
                 {
