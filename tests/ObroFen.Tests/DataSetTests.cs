@@ -17,8 +17,11 @@ namespace ObroFen.Tests
         [Fact]
         public void DeviceListsItsDataSetsOfOneClientKind()
         {
-            _service.CreateDataSet("DSLIST1", 0, 2, false);
-            _service.CreateDataSet("DSLIST2", 0, 1, false);
+            foreach (int id in new[] { _service.CreateDataSet("DSLIST1", 0, 2, false), _service.CreateDataSet("DSLIST2", 0, 1, false) })
+            {
+                _service.Sql("ObroFenSettings", "INSERT INTO ZalvoviaAPIUserDataSets (UserID, ZalvoviaDataSetID) " +
+                    "SELECT UserID, @p0 FROM ZalvoviaAPIUsers WHERE DeviceID = @p1", id, ServiceFixture.DeviceId);
+            }
             _service.Sql("ObroFenSettings", "INSERT INTO ZalvoviaDataSets (DataSetCode, ZalvoviaClientID) VALUES ('NOTMINE', 0)");
 
             JToken answer = _service.Get("api/novteldatasets/0/" + ServiceFixture.DeviceId);

@@ -25,15 +25,9 @@ namespace ObroFen.Tests
             _service = service;
         }
 
-        /// <summary>
-        /// CreateDataSet, less the dataset's link to the test device: the routes find a dataset by its code alone, and
-        /// the device's dataset list (DataSetTests) stays as that test makes it.
-        /// </summary>
         private int DataSet(string code, int zalvoviaClientID, int thirdPartyInterface, bool usesZalvovia)
         {
-            int id = _service.CreateDataSet(code, zalvoviaClientID, thirdPartyInterface, usesZalvovia);
-            _service.Sql("ObroFenSettings", "DELETE FROM ZalvoviaAPIUserDataSets WHERE ZalvoviaDataSetID = @p0", id);
-            return id;
+            return _service.CreateDataSet(code, zalvoviaClientID, thirdPartyInterface, usesZalvovia);
         }
 
         private string EvolutionCompany(string name)

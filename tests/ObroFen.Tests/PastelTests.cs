@@ -84,13 +84,11 @@ namespace ObroFen.Tests
         }
 
         /// <summary>
-        /// A Pastel dataset over the folder: ZalvoviaClientID 0 None, 1 Property, 2 Relations. The routes find a dataset
-        /// by its code alone, so it is taken off the test device's list of datasets, which other tests count.
+        /// A Pastel dataset over the folder: ZalvoviaClientID 0 None, 1 Property, 2 Relations.
         /// </summary>
         private string DataSet(string code, int zalvoviaClientID, string folder, bool usesZalvovia = true, int thirdPartyInterface = 0)
         {
-            int id = _service.CreateDataSet(code, zalvoviaClientID, thirdPartyInterface, usesZalvovia, folder);
-            _service.Sql("ObroFenSettings", "DELETE FROM ZalvoviaAPIUserDataSets WHERE ZalvoviaDataSetID = @p0", id);
+            _service.CreateDataSet(code, zalvoviaClientID, thirdPartyInterface, usesZalvovia, folder);
             return code;
         }
 

@@ -121,7 +121,7 @@ namespace ObroFen.Tests
         }
 
         /// <summary>
-        /// Registers a dataset in the settings database for the test device and makes its own database from 002's
+        /// Registers a dataset in the settings database and makes its own database from 002's
         /// schema script; the dataset's correspondence folder lies in the data folder. Returns the dataset ID.
         /// </summary>
         public int CreateDataSet(string code, int zalvoviaClientID, int thirdPartyInterface, bool usesZalvovia, string pastelPath = "")
@@ -136,8 +136,6 @@ namespace ObroFen.Tests
                 "ServerUser, ServerPass) OUTPUT INSERTED.ZalvoviaDataSetID VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, 2, 2, 2, @p7, @p8, 'obrofen', 'obrofen')",
                 code, code + " dataset", usesZalvovia, zalvoviaClientID, thirdPartyInterface, pastelPath, correspondencePath,
                 "127.0.0.1," + SqlPort, database));
-            Sql("ObroFenSettings", "INSERT INTO ZalvoviaAPIUserDataSets (UserID, ZalvoviaDataSetID) " +
-                "SELECT UserID, @p0 FROM ZalvoviaAPIUsers WHERE DeviceID = @p1", id, DeviceId);
             return id;
         }
 
