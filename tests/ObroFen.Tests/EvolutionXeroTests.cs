@@ -25,11 +25,6 @@ namespace ObroFen.Tests
             _service = service;
         }
 
-        private int DataSet(string code, int zalvoviaClientID, int thirdPartyInterface, bool usesZalvovia)
-        {
-            return _service.CreateDataSet(code, zalvoviaClientID, thirdPartyInterface, usesZalvovia);
-        }
-
         private string EvolutionCompany(string name)
         {
             _service.RunStandIn("run", _service.DataFolder, name, Path.Combine(_service.Root, "stubs", "Evolution", "EvolutionCompany.sql"));
@@ -40,7 +35,7 @@ namespace ObroFen.Tests
         /// Zalvovia) point at the company database.</summary>
         private void EvolutionDataSet(string code, int zalvoviaClientID, bool usesZalvovia, string company, int branchID = 0)
         {
-            int id = DataSet(code, zalvoviaClientID, 1, usesZalvovia);
+            int id = _service.CreateDataSet(code, zalvoviaClientID, 1, usesZalvovia);
             if (usesZalvovia)
                 _service.Sql("DS_" + code, "INSERT INTO PastelEvoSettings (ServerName, ServerUser, ServerPass, EvolutionDBName, EvoBranchID) " +
                     "VALUES (@p0, 'evo', 'evo', @p1, @p2)", "127.0.0.1," + _service.SqlPort, company, branchID);
@@ -58,7 +53,7 @@ namespace ObroFen.Tests
         /// <summary>A Xero dataset (it uses Zalvovia) whose XeroSettings row points at the mirror database and tenant.</summary>
         private void XeroDataSet(string code, int zalvoviaClientID, string mirror, string tenant)
         {
-            DataSet(code, zalvoviaClientID, 2, true);
+            _service.CreateDataSet(code, zalvoviaClientID, 2, true);
             _service.Sql("DS_" + code, "INSERT INTO XeroSettings (ServerName, ServerUser, ServerPass, DatabaseName, XeroTenantID) VALUES (@p0, 'x', 'x', @p1, @p2)",
                 "127.0.0.1," + _service.SqlPort, mirror, tenant);
         }
@@ -317,8 +312,8 @@ namespace ObroFen.Tests
         [Fact]
         public void EvolutionDataSetsWithoutConnectionSettingsAnswerTheSettingsError()
         {
-            DataSet("EVONOSET1", 0, 1, false);
-            DataSet("EVONOSET2", 0, 1, true);
+            _service.CreateDataSet("EVONOSET1", 0, 1, false);
+            _service.CreateDataSet("EVONOSET2", 0, 1, true);
 
             Assert.Equal("Dataset configuration does not contain Evolution connection settings.",
                 Error(_service.Get(Customers("EVONOSET1", false, false, false))));
@@ -469,8 +464,8 @@ namespace ObroFen.Tests
         [Fact]
         public void XeroDataSetsAnswerNotSupportedOrMissingSettings()
         {
-            DataSet("XERONOZAL", 0, 2, false);
-            DataSet("XERONOSET", 2, 2, true);
+            _service.CreateDataSet("XERONOZAL", 0, 2, false);
+            _service.CreateDataSet("XERONOSET", 2, 2, true);
             var person = new { Code = "A01", Description = "Alpha" };
 
             Assert.Equal("Not supported.", Error(_service.Get(Customers("XERONOZAL", false, false, false))));
