@@ -287,23 +287,55 @@ namespace ObroFen.Tests
         }
 
         [Fact]
-        public void EvolutionJobsThatConnectTheSdkAnswerTheLicenceRefusal()
+        public void EvolutionInvoicingListsReadTheCompanyDatabaseWhileSdkJobsAnswerTheLicenceRefusal()
         {
-            // Each of these refuses before it would read the company database, so none is made.
-            EvolutionDataSet("EVOSDK", 0, false, "EVOCO_SDK");
-            var newPerson = new { Code = "", Description = "New", Address = new string[5], DeliveryAddress = new string[5], AccountingInfo = new { Category = 0 } };
+            string company = EvolutionCompany("EVOCO_SDK");
+            _service.Sql(company, "INSERT INTO _rtblAgents (cDisplayName, bAgentActive) VALUES ('Agent One', 1)");
+            _service.Sql(company, "INSERT INTO _rtblAgents (cDisplayName, bAgentActive) VALUES ('Agent Two', 0)");
+            _service.Sql(company, "INSERT INTO WhseMst (Code, Name) VALUES ('WH1', 'Main')");
+            _service.Sql(company, "INSERT INTO WhseMst (Code, Name) VALUES ('WH2', 'Second')");
+            _service.Sql(company, "INSERT INTO StkItem (Code, Description_1, WhseItem) VALUES ('ITEM1', 'Widget', 1)");
+            _service.Sql(company, "INSERT INTO StkItem (Code, Description_1, WhseItem) VALUES ('ITEM2', 'Gadget', 1)");
+            _service.Sql(company, "INSERT INTO WhseStk (WHStockLink, WHWhseID, WHQtyOnHand) VALUES (1, 1, 5)");
+            _service.Sql(company, "INSERT INTO WhseStk (WHStockLink, WHWhseID, WHQtyOnHand, WHUsePriceDefs) VALUES (1, 2, 7, 1)");
+            _service.Sql(company, "INSERT INTO WhseStk (WHStockLink, WHWhseID, WHQtyOnHand) VALUES (2, 2, 3)");
+            _service.Sql(company, "INSERT INTO _etblPriceListName (cName, cDescription) VALUES ('Retail', 'Retail prices')");
+            _service.Sql(company, "INSERT INTO _etblPriceListName (cName, cDescription) VALUES ('Trade', 'Trade prices')");
+            // Warehouse 0 holds an item's own prices; the others the prices of one warehouse.
+            _service.Sql(company, "INSERT INTO _etblPriceListPrices (iStockID, iWarehouseID, iPriceListNameID, fInclPrice) VALUES (1, 0, 2, 80)");
+            _service.Sql(company, "INSERT INTO _etblPriceListPrices (iStockID, iWarehouseID, iPriceListNameID, fInclPrice) VALUES (1, 1, 2, 92)");
+            _service.Sql(company, "INSERT INTO _etblPriceListPrices (iStockID, iWarehouseID, iPriceListNameID, fInclPrice) VALUES (1, 1, 1, 115)");
+            _service.Sql(company, "INSERT INTO SalesRep (Code, Name) VALUES ('REP1', 'Rep One')");
+            EvolutionDataSet("EVOSDK", 0, false, company);
 
+            JToken inventory = _service.Get("api/inventory/EVOSDK/wh1/false/2");
+            JToken prices = _service.Get("api/inventory/GetAllInventorySellingPrices/EVOSDK/2/true")["InventorySellingPriceList"].Single();
+
+            Assert.Equal(new[] { "Agent One:False", "Agent Two:True" },
+                _service.Get("api/pastelusers/EVOSDK")["PastelUserModelList"].Select(u => u["Description"] + ":" + u["Blocked"]));
+            Assert.Equal(new[] { "WH1", "WH2" }, Codes(_service.Get("api/multistores/EVOSDK")["MultiStoreModelList"]));
+            Assert.Equal(new[] { "REP1" }, Codes(_service.Get("api/salesman/EVOSDK")["SalesManModelList"]));
+            Assert.Equal("Rep One", (string)_service.Get("api/salesman/EVOSDK/REP1")["Description"]);
+            Assert.Equal(new[] { "ITEM1:5:92" }, inventory["InventoryModelList"].Select(i => i["Code"] + ":" + i["EvoQtyOnHand"] + ":" + i["EvoDefaultInclSellingPrice"]));
+            Assert.Equal(new[] { "ITEM1:WH1:5", "ITEM1:WH2:7", "ITEM2:WH2:3" }, _service.Get("api/inventory/GetAllInventoryStockLevels/EVOSDK/")["InventoryStockModelList"]
+                .SelectMany(i => i["WarehouseStock"].Select(w => i["InventoryItemCode"] + ":" + w["WarehouseCode"] + ":" + w["QtyOnHand"])));
+            Assert.Equal(new[] { "80", "WH1:92", "WH2:80" },
+                new[] { (string)prices["InclPrice"] }.Concat(prices["WarehouseSellingPrices"].Select(w => w["WarehouseCode"] + ":" + w["InclPrice"])));
+            Assert.Equal(new[] { "Trade:80:92" }, _service.Get("api/inventory/GetInventoryItemSellingPrices/EVOSDK/ITEM1/WH1")["InventoryItemSellingPrices"]
+                .Select(p => p["PriceListName"] + ":" + p["ItemPriceIncl"] + ":" + p["WarehousePriceIncl"]));
+            Assert.Equal(new[] { "Retail", "Trade" }, _service.Get("api/pricelists/GetPriceListNames/EVOSDK/")["PriceListNameModelList"].Select(p => (string)p["Name"]));
+            Assert.Equal("Trade", (string)_service.Get("api/pricelists/GetPriceListNameByID/EVOSDK/2")["Name"]);
+
+            var newPerson = new { Code = "", Description = "New", Address = new string[5], DeliveryAddress = new string[5], AccountingInfo = new { Category = 0 } };
             string[] errors =
             {
                 Error(_service.Get("api/customers/EVOSDK/C001/false/true/false/false/")),
                 (string)_service.Call(HttpMethod.Post, "api/customers/EVOSDK/C009/false/", newPerson)["ResponseError"],
                 (string)_service.Call(HttpMethod.Post, "api/suppliers/EVOSDK/V009/false/", newPerson)["ResponseError"],
-                Error(_service.Get("api/inventory/EVOSDK/none/false/0")),
-                Error(_service.Get("api/pastelusers/EVOSDK")),
-                Error(_service.Get("api/salesman/EVOSDK")),
+                Error(_service.Get("api/inventory/EVOSDK/ITEM1")),
+                Error(_service.Get("api/pastelusers/EVOSDK/1")),
+                Error(_service.Get("api/multistores/EVOSDK/WH1")),
                 Error(_service.Get("api/documents/EVOSDK/C001/0/20240101/20241231/false/false/")),
-                Error(_service.Get("api/multistores/EVOSDK")),
-                Error(_service.Get("api/pricelists/GetPriceListNames/EVOSDK/")),
             };
 
             Assert.All(errors, e => Assert.StartsWith(LicenceRefusal, e));

@@ -55,7 +55,7 @@ namespace ObroFen.ControllersInvoicing
 
                         if (pastelEvoSetting.Response.RequestSuccessful)
                         {
-                            EvolutionDBContext.Classes.EvolutionInventoryTable evolutionInventoryTable = new EvolutionDBContext.Classes.EvolutionInventoryTable(pastelEvoSetting, true);
+                            EvolutionDBContext.Classes.EvolutionInventoryTable evolutionInventoryTable = new EvolutionDBContext.Classes.EvolutionInventoryTable(pastelEvoSetting, false);
                             // Passing 0 as defaultPriceListNameID asks for the first price list
                             // name, as the parameter note describes.
                             inventoryModels = evolutionInventoryTable.GetAllInventoryItems(multiStoreFilter, loadMultiStores, defaultPriceListNameID);
@@ -163,7 +163,7 @@ namespace ObroFen.ControllersInvoicing
 
                     if (pastelEvoSetting.Response.RequestSuccessful)
                     {
-                        EvolutionDBContext.Classes.EvolutionInventoryTable evolutionInventoryTable = new EvolutionDBContext.Classes.EvolutionInventoryTable(pastelEvoSetting, true);
+                        EvolutionDBContext.Classes.EvolutionInventoryTable evolutionInventoryTable = new EvolutionDBContext.Classes.EvolutionInventoryTable(pastelEvoSetting, false);
                         // This result replaces the pre-built model, so any Response it carries
                         // comes from the table call.
                         inventoryStockModels = evolutionInventoryTable.GetAllInventoryStockLevels();
@@ -213,7 +213,7 @@ namespace ObroFen.ControllersInvoicing
 
                     if (pastelEvoSetting.Response.RequestSuccessful)
                     {
-                        EvolutionDBContext.Classes.EvolutionPriceListPricesTable evolutionPriceListPricesTable = new EvolutionDBContext.Classes.EvolutionPriceListPricesTable(pastelEvoSetting, true);
+                        EvolutionDBContext.Classes.EvolutionPriceListPricesTable evolutionPriceListPricesTable = new EvolutionDBContext.Classes.EvolutionPriceListPricesTable(pastelEvoSetting, false);
                         // loadPriceListNames decides whether price list names are returned along
                         // with the prices.
                         inventorySellingPriceModels = evolutionPriceListPricesTable.GetAllInventorySellingPrices(priceListNameID, loadPriceListNames);
@@ -261,7 +261,7 @@ namespace ObroFen.ControllersInvoicing
 
                     if (pastelEvoSetting.Response.RequestSuccessful)
                     {
-                        EvolutionDBContext.Classes.EvolutionPriceListPricesTable evolutionPriceListPricesTable = new EvolutionDBContext.Classes.EvolutionPriceListPricesTable(pastelEvoSetting, true);
+                        EvolutionDBContext.Classes.EvolutionPriceListPricesTable evolutionPriceListPricesTable = new EvolutionDBContext.Classes.EvolutionPriceListPricesTable(pastelEvoSetting, false);
                         // itemCode and multiStoreCode come from route segments, so both are always
                         // present when this action is reached.
                         inventoryItemSellingPriceModels = evolutionPriceListPricesTable.GetInventoryItemSellingPrices(itemCode, multiStoreCode);

@@ -44,7 +44,7 @@ namespace ObroFen.ControllersInvoicing
 
                         if (pastelEvoSetting.Response.RequestSuccessful)
                         {
-                            EvolutionDBContext.Classes.EvolutionWarehouseTable evolutionWarehouseTable = new EvolutionDBContext.Classes.EvolutionWarehouseTable(pastelEvoSetting, true);
+                            EvolutionDBContext.Classes.EvolutionWarehouseTable evolutionWarehouseTable = new EvolutionDBContext.Classes.EvolutionWarehouseTable(pastelEvoSetting, false);
                             // On Evolution, multistores come from the warehouse table, so
                             // warehouses are returned under the multistore model.
                             multiStoreModels = evolutionWarehouseTable.GetAllWarehouses();

@@ -42,7 +42,7 @@ namespace ObroFen.ControllersInvoicing
 
                         if (pastelEvoSetting.Response.RequestSuccessful)
                         {
-                            EvolutionDBContext.Classes.EvolutionAgentTable evolutionAgentTable = new EvolutionDBContext.Classes.EvolutionAgentTable(pastelEvoSetting, true);
+                            EvolutionDBContext.Classes.EvolutionAgentTable evolutionAgentTable = new EvolutionDBContext.Classes.EvolutionAgentTable(pastelEvoSetting, false);
                             // On Evolution, users come from the agent table, so agents are
                             // returned under the Pastel user model.
                             pastelUserModels = evolutionAgentTable.GetAllAgents();

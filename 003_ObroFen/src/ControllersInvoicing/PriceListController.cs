@@ -44,7 +44,7 @@ namespace ObroFen.ControllersInvoicing
 
                     if (pastelEvoSetting.Response.RequestSuccessful)
                     {                      
-                        EvolutionDBContext.Classes.EvolutionPriceListNameTable evolutionPriceListNameTable = new EvolutionDBContext.Classes.EvolutionPriceListNameTable(pastelEvoSetting, true);
+                        EvolutionDBContext.Classes.EvolutionPriceListNameTable evolutionPriceListNameTable = new EvolutionDBContext.Classes.EvolutionPriceListNameTable(pastelEvoSetting, false);
                         priceListNameModels = evolutionPriceListNameTable.GetAllPriceListNames();                        
                     }
                     else
@@ -88,7 +88,7 @@ namespace ObroFen.ControllersInvoicing
 
                     if (pastelEvoSetting.Response.RequestSuccessful)
                     {                         
-                        EvolutionDBContext.Classes.EvolutionPriceListNameTable evolutionPriceListNameTable = new EvolutionDBContext.Classes.EvolutionPriceListNameTable(pastelEvoSetting, true);
+                        EvolutionDBContext.Classes.EvolutionPriceListNameTable evolutionPriceListNameTable = new EvolutionDBContext.Classes.EvolutionPriceListNameTable(pastelEvoSetting, false);
                         // The id is an int route constraint, so only numeric segments reach this
                         // lookup.
                         priceListNameModel = evolutionPriceListNameTable.GetPriceListNameByID(id);

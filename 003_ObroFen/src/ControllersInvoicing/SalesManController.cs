@@ -41,7 +41,7 @@ namespace ObroFen.ControllersInvoicing
 
                         if (pastelEvoSetting.Response.RequestSuccessful)
                         {
-                            EvolutionDBContext.Classes.EvolutionSalesRepTable evolutionSalesRepTable = new EvolutionDBContext.Classes.EvolutionSalesRepTable(pastelEvoSetting, true);
+                            EvolutionDBContext.Classes.EvolutionSalesRepTable evolutionSalesRepTable = new EvolutionDBContext.Classes.EvolutionSalesRepTable(pastelEvoSetting, false);
                             // On Evolution, sales men come from the sales rep table.
                             salesManModels = evolutionSalesRepTable.GetAllSalesReps();
                         }
@@ -93,7 +93,7 @@ namespace ObroFen.ControllersInvoicing
 
                         if (pastelEvoSetting.Response.RequestSuccessful)
                         {
-                            EvolutionDBContext.Classes.EvolutionSalesRepTable evolutionSalesRepTable = new EvolutionDBContext.Classes.EvolutionSalesRepTable(pastelEvoSetting, true);
+                            EvolutionDBContext.Classes.EvolutionSalesRepTable evolutionSalesRepTable = new EvolutionDBContext.Classes.EvolutionSalesRepTable(pastelEvoSetting, false);
                             // Unlike the other single-item lookups, this one builds the sales rep
                             // table without the extra true argument.
                             salesManModel = evolutionSalesRepTable.GetSalesRepByCode(code);
