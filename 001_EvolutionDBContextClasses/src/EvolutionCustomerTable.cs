@@ -559,6 +559,11 @@ namespace EvolutionDBContext.Classes
                     case 0: // By code beginning.
                         query += " WHERE Account >= @lastValue";
                         parameters.Add(new Parameter("lastValue", lastValue, SqlDbType.VarChar));
+                        if (filterValue.Length > 0)
+                        {
+                            query += " AND Account LIKE @filterValue + '%'";
+                            parameters.Add(new Parameter("filterValue", filterValue, SqlDbType.VarChar));
+                        }
                         break;
 
                     case 1: // By description containing.
@@ -825,8 +830,8 @@ namespace EvolutionDBContext.Classes
             // SDK in this state cannot allow both Print and Email on and Email requires Print to be on.
             // As a workaround, we set Print always to True.
             evolutionCustomer.PrintStatement = true; 
-            // StatPrintOrEmail values 2, 3 and 4 all turn email on. Only 1 leaves it off.
-            evolutionCustomer.EmailStatement = customerModel.AccountingInfo.StatPrintOrEmail > 1;
+            // StatPrintOrEmail values 2 and 3 turn email on. Other values leave it off.
+            evolutionCustomer.EmailStatement = customerModel.AccountingInfo.StatPrintOrEmail == 2 || customerModel.AccountingInfo.StatPrintOrEmail == 3;
         }
 
         private void SetDocumentPreferences(ObveTia.Classes.CustomerModel customerModel, Customer evolutionCustomer)

@@ -137,6 +137,7 @@ namespace ObroFen.Tests
             Assert.Equal(new[] { "B100" }, Codes(next["CustomerModelList"]));
             Assert.True((bool)next["LastPage"]);
             Assert.Equal(new[] { "B100" }, Codes(_service.Get(Customers("EVOCL2", false, false, false, "b", 0))["CustomerModelList"]));
+            Assert.Equal(new[] { "A200" }, Codes(_service.Get(Customers("EVOCL2", false, false, false, "a", 0, "A100"))["CustomerModelList"]));
             Assert.Equal(new[] { "A200" }, Codes(_service.Get(Customers("EVOCL2", false, false, false, "a%26g", 1))["CustomerModelList"]));
             Assert.Equal(new[] { "B100" }, Codes(_service.Get(Customers("EVOCL2", false, false, false, categories: "2"))["CustomerModelList"]));
             Assert.Equal("No customers found.", Error(_service.Get(Customers("EVOCL2", false, false, false, "epsilon", 1))));
