@@ -1237,7 +1237,7 @@ namespace EvolutionDBContext.Classes
 
                     // Warehouse is set only under the same condition that validation used to load
                     // and record it, so the lookup finds the warehouse added there.
-                    if (orderDetail.InventoryItem.IsWarehouseTracked && documentLineModel.LineMultiStoreCode.Length > 0)
+                    if (orderDetail.InventoryItem != null && orderDetail.InventoryItem.IsWarehouseTracked && documentLineModel.LineMultiStoreCode.Length > 0)
                     {
                         orderDetail.Warehouse = _lineWarehouses.Find(c => c.Code == documentLineModel.LineMultiStoreCode);
                     }
@@ -1542,6 +1542,8 @@ namespace EvolutionDBContext.Classes
             if (EvolutionSDKConnected)
             {
                 _documentHeaderModel = documentHeaderModel;
+                _headerSalesRep = null;
+                _headerProject = null;
 
                 EvolutionTaxRateTable taxRateModel = new(EvolutionSettings, false);
                 // Tax rates are loaded before validation. Line validation and line preparation
