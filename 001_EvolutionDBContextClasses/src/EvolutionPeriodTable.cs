@@ -96,9 +96,9 @@ namespace EvolutionDBContext.Classes
 
         public EvolutionPeriod GetPeriodByDate(DateTime periodDate)
         {
-            // Bounds are inclusive. If PeriodEnd carries no time part, a date with a time on the
-            // last day falls outside its period. Dates outside every period return null.
-            return (_evolutionPeriods.Find(c => periodDate >= c.PeriodStart && periodDate <= c.PeriodEnd));
+            // Bounds are inclusive and compared by date only, so a time on the last day still
+            // falls inside its period. Dates outside every period return null.
+            return (_evolutionPeriods.Find(c => periodDate.Date >= c.PeriodStart.Date && periodDate.Date <= c.PeriodEnd.Date));
         }
         
         public bool IsPeriodGlobalBlocked(DateTime periodDate)
