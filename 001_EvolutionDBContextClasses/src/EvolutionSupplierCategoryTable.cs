@@ -55,9 +55,16 @@ namespace EvolutionDBContext.Classes
 
             ResponseStatus responseStatus;
 
-            // The status from GetRows is discarded, so a failed query reaches the caller only as
-            // an empty or null table.
-            return GetRows(sqlString, parameters, out responseStatus);
+            // A failed connection or query, which leaves the table without columns, is raised as an
+            // exception so the caller records it in its status. An empty result is no failure.
+            DataTable dataTable = GetRows(sqlString, parameters, out responseStatus);
+
+            if (!responseStatus.RequestSuccessful && dataTable.Columns.Count == 0)
+            {
+                throw new Exception(responseStatus.ResponseError);
+            }
+
+            return dataTable;
         }
 
         private SupplierCategoryModel GetInstance(SupplierGroup evolutionSupplierGroup)
