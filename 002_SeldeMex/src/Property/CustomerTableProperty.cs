@@ -242,10 +242,10 @@ namespace SeldeMex.Property
 			ResponseStatus response = new ResponseStatus();
 			DataTable customerData = GetCustomerData(true, loadDetails, ref response, custCode);
 
-			if (response.RequestSuccessful)
+			if (response.RequestSuccessful && customerData.Rows.Count > 0)
 			{
-				// Rows[0] is read whenever the query succeeds; if the code matches nothing the
-				// table is empty and this throws.
+				// Rows[0] is read only when the query succeeds and returned a row; if the code
+				// matches nothing an empty model is returned.
 				customerModel = GetCustomerInstanceFromDataRow(customerData.Rows[0]);
 
 				if (loadDetails)
@@ -282,7 +282,7 @@ namespace SeldeMex.Property
 			ResponseStatus response = new ResponseStatus();
 			DataTable customerData = GetCustomerData(false, true, ref response, customerModel.Code);
 
-			if (response.RequestSuccessful)
+			if (response.RequestSuccessful && customerData.Rows.Count > 0)
 				GetCustomerDetailsFromDataRow(customerData.Rows[0], customerModel);
 		}
 
