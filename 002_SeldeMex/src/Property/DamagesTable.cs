@@ -403,9 +403,9 @@ namespace SeldeMex.Property
             Damage responseObj = new Damage();
 
 
-            // Indexing Rows[0] assumes at least one row; a successful query that matches no number
-            // throws here instead of returning an empty Damage.
-            if (responseStatus.RequestSuccessful)
+            // Rows[0] is read only when a row came back; a successful query that matches no number
+            // returns an empty Damage.
+            if (responseStatus.RequestSuccessful && rows.Rows.Count > 0)
                 responseObj = GetDamageRecordInstanceFromRow(rows.Rows[0]);
 
             responseObj.Response = responseStatus;
@@ -429,7 +429,7 @@ namespace SeldeMex.Property
             DataTable rows = GetRows(query, parameters, out ResponseStatus responseStatus);
 
             Damage responseObj = new Damage();
-            if (responseStatus.RequestSuccessful)
+            if (responseStatus.RequestSuccessful && rows.Rows.Count > 0)
                 responseObj = GetInstanceFromRow(rows.Rows[0]);
 
             responseObj.Response = responseStatus;
