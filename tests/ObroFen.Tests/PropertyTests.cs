@@ -303,6 +303,9 @@ namespace ObroFen.Tests
             Assert.Equal(6, expiring.Count());
             Assert.Equal(1, (int)expiring[0]["ExpireCount"]);
             Assert.Equal(20.0, (double)expiring[0]["ExpireArea"]);
+            // A start in mid-month still counts the leases that end in that month.
+            JToken midMonth = _service.Get("api/dashboard/" + ds + "/20250315/20250331/")["SizeDashboardData"]["ExpiringLeasesSizeChartData"]["Months"];
+            Assert.Equal(1, (int)midMonth[0]["ExpireCount"]);
             Assert.Equal(1000.0, (double)money["RentRollChartData"]["TotalRent"]);
             Assert.Equal(172.5, (double)money["RentRollChartData"]["TotalAddCosts"]);
             JToken groups = money["RentRollCostChartData"]["ReportGroupData"]["ReportGroupTotals"];

@@ -499,13 +499,12 @@ namespace SeldeMex.Property
 
 					foreach (DataRow dr in dataTable.Rows)
 					{
-						// Only the date part is compared, because the month rows built above hold
-						// midnight of dateStart's day plus N months, while SQL returns the first
-						// of each month. The two match only when dateStart falls on the first of a
-						// month; otherwise no row matches and every month keeps its defaults.
+						// Only the year and month are compared, because the month rows built above
+						// hold midnight of dateStart's day plus N months, while SQL returns the
+						// first of each month.
 						DateTime expireMonth = TryParseHelper.TryParseDate(dr["ExpireMonth"]).Date;
 
-						if (monthItem.ExpireMonth == expireMonth)
+						if (monthItem.ExpireMonth.Year == expireMonth.Year && monthItem.ExpireMonth.Month == expireMonth.Month)
 						{
 							monthItem.ExpireCount = TryParseHelper.TryParseInt(dr["ExpireCount"]);
 							monthItem.ExpireArea = Math.Round(TryParseHelper.TryParseDouble(dr["SQM"]), 2);
