@@ -378,9 +378,8 @@ namespace SeldeMex.Property
             table = GetRows(query, parameterList, out response);
 
             var item = new Item();
-            // Assumes a successful response carries at least one row; Rows[0] throws if the code
-            // matches no unit.
-            if (response.RequestSuccessful)
+            // A code that matches no unit leaves the item empty.
+            if (response.RequestSuccessful && table.Rows.Count > 0)
             {
                 item = GetInstanceFromRow(table.Rows[0]);
                 LoadActiveLease(item);
