@@ -56,6 +56,7 @@ namespace SeldeMex.Property
                 instance.RateCode = row["RateCode"].TryParseString();
                 instance.RateDesc = row["Description"].TryParseString();
                 instance.RateTaxCode = row["RateTaxCode"].TryParseInt();
+                instance.RateAllowsTax = row["AllowTax"].TryParseBool();
                 
                 instance.OldTaxSystem = row["OldTaxSystem"].TryParseBool();
                 instance.TaxPerc = row["TaxPerc"].TryParseDouble();
