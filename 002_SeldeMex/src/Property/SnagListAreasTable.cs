@@ -75,7 +75,7 @@ namespace SeldeMex.Property
             SnagListArea record = new SnagListArea();
             if (status.RequestSuccessful)
             {
-                if (status.RequestSuccessful)
+                if (results.Rows.Count > 0)
                 {
                     record = this.GetInstanceFromRow(results.Rows[0]);
                 }
