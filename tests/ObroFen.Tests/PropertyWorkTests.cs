@@ -396,6 +396,11 @@ namespace ObroFen.Tests
             Assert.Equal($"{later}:SMI001,{id}:SMI001", string.Join(",", listed["SnagListInspectionHeaders"].Select(h => $"{h["SnagListInspectionID"]}:{h["TenantCode"]}")));
             Assert.Equal($"{id}", string.Join(",", _service.Get("api/snaglists/GetSnagListInspectionsByDate/PROP2SI/R1/20240501/20240531/false/")
                 ["SnagListInspectionHeaders"].Select(h => (string)h["SnagListInspectionID"])));
+            // An inspection made later on the range's last day is in the range too.
+            inspection["DateCreated"] = "2024-05-31T16:00:00";
+            int lastDay = (int)_service.Call(HttpMethod.Post, "api/snaglists/PROP2SI/", inspection)["NewRecordID"];
+            Assert.Equal($"{lastDay},{id}", string.Join(",", _service.Get("api/snaglists/GetSnagListInspectionsByDate/PROP2SI/R1/20240501/20240531/false/")
+                ["SnagListInspectionHeaders"].Select(h => (string)h["SnagListInspectionID"])));
 
             // Update a line's answer, then delete the other inspection.
             JObject edited = (JObject)saved;

@@ -256,19 +256,19 @@ namespace SeldeMex.Property
         /// </summary>
         public SnagListInspections GetSnagListsByDateRange(string itemCode, DateTime dateRangeStart, DateTime dateRangeEnd, bool loadLines = true)
         {
-            var queryString = "SELECT * FROM SnagListInspectionHeader WHERE ItemCode = @itemCode AND DateCreated >= @dateRangeStart AND DateCreated <= @dateRangeEnd ORDER BY DateCreated DESC";
+            var queryString = "SELECT * FROM SnagListInspectionHeader WHERE ItemCode = @itemCode AND DateCreated >= @dateRangeStart AND DateCreated < @dateRangeEnd ORDER BY DateCreated DESC";
             var snagListInspections = new SnagListInspections();
             var parameters = new List<Parameter>();
             var newParameter = new Parameter("itemCode", itemCode, SqlDbType.VarChar);
             parameters.Add(newParameter);
 
-            // Both bounds are cut to midnight, so with DateCreated <= end, rows from later on the
-            // end day are left out; for example an end of the 5th at any hour matches up to the
-            // 5th 00:00:00 only.
+            // The start is cut to midnight and the end is taken as midnight after the end day, so
+            // with DateCreated < end, the whole end day is included; for example an end of the 5th
+            // at any hour matches up to but not including the 6th 00:00:00.
             newParameter = new Parameter("dateRangeStart", dateRangeStart.Date, SqlDbType.DateTime);
             parameters.Add(newParameter);
 
-            newParameter = new Parameter("dateRangeEnd", dateRangeEnd.Date, SqlDbType.DateTime);
+            newParameter = new Parameter("dateRangeEnd", dateRangeEnd.Date.AddDays(1), SqlDbType.DateTime);
             parameters.Add(newParameter);
 
             var dt = GetRows(queryString, parameters, out ResponseStatus responseStatus);
