@@ -403,7 +403,7 @@ namespace SeldeMex.Property
 
 			DataTable data = this.GetSupplierData(true, loadDetails, ref response, suppCode);
 
-			if (response.RequestSuccessful)
+			if (response.RequestSuccessful && data.Rows.Count > 0)
 			{               
 				// Takes only the first returned row.
 				result = this.GetSupplierInstanceFromDataRow(data.Rows[0]);
@@ -463,7 +463,7 @@ namespace SeldeMex.Property
 			// Reads SupplierDetails only, by exact code.
 			DataTable data = this.GetSupplierData(false, true, ref response, supplierModel.Code);
 
-			if (response.RequestSuccessful)
+			if (response.RequestSuccessful && data.Rows.Count > 0)
 				GetSupplierDetailsFromDataRow(data.Rows[0], supplierModel);
 		}
 
