@@ -215,16 +215,21 @@ namespace SeldeMex.Property
                         workOrderHeader.WONumber = responseStatus.NewRecordID;
 
                         // Lines are saved one at a time with no shared transaction, so a failed
-                        // line leaves the header and earlier lines in place. Each save overwrites
-                        // responseStatus, so only the last line's outcome is returned, and later
-                        // lines are still tried after a failure.
+                        // line leaves the header and earlier lines in place. The first failing
+                        // line's outcome is returned and later lines are not tried; the header
+                        // number stays in WONumber.
                         foreach (var line in workOrderHeader.WorkOrderLines)
                         {
                             // All the temp work order lines must link to the header just saved.
                             line.WorkOrderCode = workOrderHeader.WONumber;
                             // The header's ItemID is passed so the damage lookup for each line is
                             // limited to this item.
-                            responseStatus = _workOrderLineTable.SaveNewWorkOrderLine(line, workOrderHeader.ItemID);
+                            ResponseStatus lineStatus = _workOrderLineTable.SaveNewWorkOrderLine(line, workOrderHeader.ItemID);
+                            if (!lineStatus.RequestSuccessful)
+                            {
+                                responseStatus = lineStatus;
+                                break;
+                            }
                         }
                     }
                 }
