@@ -101,7 +101,7 @@ namespace SeldeMex.Relations
 
         /// <summary>
         /// Unlike GetAllPersonLocations, this always filters on locationType, so -1 matches no rows
-        /// here. Rows[0] is read whenever the query succeeds, which throws for an unknown id.
+        /// here. Rows[0] is read only when the query returns a row, so an unknown id yields an empty model.
         /// </summary>
         public PersonLocationModel GetPersonLocationByID(int id)
         {
@@ -118,7 +118,7 @@ namespace SeldeMex.Relations
 
             personLocationTable = GetRows(query, parameters, out ResponseStatus response);
 
-            if (response.RequestSuccessful)
+            if (response.RequestSuccessful && personLocationTable.Rows.Count > 0)
             {
                 perLocModel = GetInstanceFromRow(personLocationTable.Rows[0]);
             }
