@@ -97,9 +97,9 @@ namespace SeldeMex.Relations
 
             DataTable dataTable = GetRows(sqlCmd, queryParameters, out var responseStatus);
 
-            // Rows[0] is read without a check, so a successful query that matches no ID throws
-            // here. When the query fails, a blank model with the failure status is returned.
-            if (responseStatus.RequestSuccessful)
+            // Rows[0] is read only when the query matched a row; otherwise the model stays blank.
+            // When the query fails, a blank model with the failure status is returned.
+            if (responseStatus.RequestSuccessful && dataTable != null && dataTable.Rows.Count > 0)
             {
                 personStatusDescModel = GetInstanceFromRow(dataTable.Rows[0]);
             } 
