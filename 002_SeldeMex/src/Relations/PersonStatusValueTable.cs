@@ -114,10 +114,9 @@ namespace SeldeMex.Relations
 
             DataTable dataTable = GetRows(sqlCmd, queryParameters, out var responseStatus);
 
-            if (responseStatus.RequestSuccessful)
+            if (responseStatus.RequestSuccessful && dataTable.Rows.Count > 0)
             {
-                // Rows[0] is read without a check, so a successful query that matches no ID throws
-                // here.
+                // A successful query that matches no ID leaves the model empty.
                 personStatusValueModel = GetInstanceFromRow(dataTable.Rows[0]);
             } 
             personStatusValueModel.Response = responseStatus;
