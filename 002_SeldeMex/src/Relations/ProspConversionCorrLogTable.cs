@@ -172,10 +172,10 @@ namespace SeldeMex.Relations
 
             DataTable dataTable = GetRows(sqlCmd, queryParameters, out var responseStatus);
 
-            if (responseStatus.RequestSuccessful)
+            if (responseStatus.RequestSuccessful && dataTable.Rows.Count > 0)
             {
-                // Rows[0] is read without a check, so a successful query with no matching log row
-                // throws here.
+                // Only the first matching log row is read; with no matching row the blank log
+                // object is returned.
                 prospConversionCorrLog = GetInstanceFromRow(dataTable.Rows[0]);
             }
             return prospConversionCorrLog;
