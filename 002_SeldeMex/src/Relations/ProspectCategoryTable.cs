@@ -93,10 +93,10 @@ namespace SeldeMex.Relations
 
                 ResponseStatus responseStatus;
                 DataTable dataTable = this.GetRows(strSQL, lstParams, out responseStatus);
-                if (responseStatus.RequestSuccessful)
+                if (responseStatus.RequestSuccessful && dataTable.Rows.Count > 0)
                 {
-                    // Takes the first row without checking the count, so a successful query with
-                    // no matching code ends in an exception here.
+                    // Takes the first matching row; GetRows reports a query with no matching
+                    // code as failed.
                     result = GetInstanceFromRow(dataTable.Rows[0]);
                 }
                 result.Response = responseStatus;
