@@ -453,7 +453,12 @@ namespace SeldeMex.Relations
             param = new Parameter("isInactive", prospectDetails.IsInactive, System.Data.SqlDbType.Bit);
             parameters.Add(param);
 
-            ModifyRows(queryString, parameters);
+            ResponseStatus insertResponse = ModifyRows(queryString, parameters);
+
+            if (!insertResponse.RequestSuccessful)
+            {
+                throw new Exception("Error saving prospect details: " + insertResponse.ResponseError);
+            }
         }
 
         private void LoadPersonStatusDescriptions(ProspectModels prospectModels)
@@ -887,7 +892,15 @@ namespace SeldeMex.Relations
                         }
                     }
 
-                    SaveProspectDetails(prospCode, prospectModel.ProspectDetailsInstance);
+                    try
+                    {
+                        SaveProspectDetails(prospCode, prospectModel.ProspectDetailsInstance);
+                    }
+                    catch (Exception ex)
+                    {
+                        responseStatus.ResponseError = ex.Message;
+                        responseStatus.RequestSuccessful = false;
+                    }
 
                     responseStatus.NewRecordCode = prospCode;
                 }
@@ -921,7 +934,15 @@ namespace SeldeMex.Relations
                     }
                 }
 
-                SaveProspectDetails(prospectModel.Code, prospectModel.ProspectDetailsInstance);
+                try
+                {
+                    SaveProspectDetails(prospectModel.Code, prospectModel.ProspectDetailsInstance);
+                }
+                catch (Exception ex)
+                {
+                    responseStatus.ResponseError = ex.Message;
+                    responseStatus.RequestSuccessful = false;
+                }
             }
 
             return responseStatus;
