@@ -383,7 +383,7 @@ namespace SeldeMex.Relations
             parameters.Add(userIDParam);
 
             // Date Start filter.
-            if (dateStartFilter != "none")
+            if (!string.IsNullOrEmpty(dateStartFilter) && dateStartFilter != "none")
             {
                 query += " AND S.TaskDueDate >= @dateStart";
 
@@ -393,7 +393,7 @@ namespace SeldeMex.Relations
             }
 
             // Date End filter.
-            if (dateEndFilter != "none")
+            if (!string.IsNullOrEmpty(dateEndFilter) && dateEndFilter != "none")
             {
                 query += " AND S.TaskDueDate <= @dateEnd";
 
