@@ -47,7 +47,7 @@ namespace SeldeMex.Relations
             {
                 if (loadDetails)
                 {
-                    query = "SELECT SM.*, SD.* FROM SupplierMaster SM LEFT JOIN SupplierDetails SD ON SM.Number = SD.SuppCode";
+                    query = "SELECT SM.*, SD.*, SD.Category AS DetailsCategory FROM SupplierMaster SM LEFT JOIN SupplierDetails SD ON SM.Number = SD.SuppCode";
                 }
                 else
                 {
@@ -133,7 +133,7 @@ namespace SeldeMex.Relations
                 Website = TryParseHelper.TryParseString(row["Website"]),
                 LocationWWW = TryParseHelper.TryParseString(row["LocationWWW"]),
                 LocationPath = TryParseHelper.TryParseString(row["LocationPath"]),
-                Category = TryParseHelper.TryParseInt(row["Category"]),
+                Category = TryParseHelper.TryParseInt(row.Table.Columns.Contains("DetailsCategory") ? row["DetailsCategory"] : row["Category"]),
                 EmailSMSOption = TryParseHelper.TryParseInt(row["EmailSMSOption"]),
                 FlaggedUser = TryParseHelper.TryParseString(row["FlagedUser"]),
                 FlagPriority = TryParseHelper.TryParseInt(row["FlagPriority"]),
@@ -524,11 +524,10 @@ namespace SeldeMex.Relations
                     //Supplier Categories
                     if (supplierModels.SupplierCategoryModelList.Count > 0)
                     {
-                        // Needs SupplierCategoryModelList to be non-null and every supplier to
-                        // have SupplierDetailsRelationsInstance set, which is the case after
-                        // loading with loadDetails. A code that does not parse gives the
+                        // Needs SupplierCategoryModelList to be non-null. Without a details
+                        // instance the master Category is used. A code that does not parse gives the
                         // TryParseInt fallback value.
-                        supplierModel.CategoryInstance = supplierModels.SupplierCategoryModelList.Find(c => (TryParseHelper.TryParseInt(c.Code) == supplierModel.SupplierDetailsRelationsInstance.Category));
+                        supplierModel.CategoryInstance = supplierModels.SupplierCategoryModelList.Find(c => (TryParseHelper.TryParseInt(c.Code) == (supplierModel.SupplierDetailsRelationsInstance?.Category ?? supplierModel.Category)));
                     }
                     //Person status values
                     if (personStatusValueLinks.Count > 0)
