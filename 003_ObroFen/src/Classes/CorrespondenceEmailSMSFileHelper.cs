@@ -259,7 +259,7 @@ namespace ObroFen.Classes
                         }
                     }
                     //Remove Attachments (file names) from string for further processing.
-                    _fileContentsProcessing = _fileContentsProcessing.Substring(index + 3);
+                    _fileContentsProcessing = _fileContentsProcessing.Substring(Math.Min(index + 3, _fileContentsProcessing.Length));
                 }
             }
             return attachments;
