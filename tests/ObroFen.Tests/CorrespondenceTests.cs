@@ -71,7 +71,7 @@ namespace ObroFen.Tests
             Assert.True((bool)task["Response"]["RequestSuccessful"]);
             Assert.Equal("Called back", (string)task["Description"]);
             Assert.Equal(new DateTime(2024, 3, 16), (DateTime)task["TaskDueDate"]);
-            Assert.Equal("Spoke to Carl\nAll paid", (string)task["CompletedNote"]);
+            Assert.Equal("Spoke to \"Carl\"\nAll paid", (string)task["CompletedNote"]);
             Assert.Equal(1, (int)task["LinkedCorrespondenceInstance"]["CorrespondenceType"]); // Phone
             Assert.Equal("C001", (string)task["LinkedCorrespondenceInstance"]["CustCode"]);
             Assert.Equal(new[] { "bob" }, task["ZalvoviaUsers"].Select(u => (string)u["UserName"]));

@@ -24,7 +24,7 @@ namespace ObroFen.Classes
         }
 
         /// <summary>
-        /// Reads a correspondence text file for use by callers. Double quotes are stripped and CRLF
+        /// Reads a correspondence text file for use by callers. Wrapping double quotes are stripped and CRLF
         /// pairs become single LF, which reverses what SaveCorrTextFile writes. On a missing file
         /// it returns an empty string and sets LastError.
         /// </summary>
@@ -35,9 +35,16 @@ namespace ObroFen.Classes
             if (FileExists())
             {
                 result = File.ReadAllText(_filePath + _fileName);
-                // This removes every double quote, not only the wrapping pair, so quotes inside
-                // the text do not survive a save-and-read round trip.
-                result = result.Replace("\"", "");
+                // Only the wrapping quotes are removed, so quotes inside the text are kept.
+                if (result.StartsWith("\""))
+                {
+                    result = result.Substring(1);
+                }
+
+                if (result.EndsWith("\""))
+                {
+                    result = result.Substring(0, result.Length - 1);
+                }
                 char ch1 = '\r';
                 char ch2 = '\n';
                 string strEnv = ch1.ToString() + ch2.ToString();
