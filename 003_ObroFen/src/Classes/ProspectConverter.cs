@@ -286,10 +286,11 @@ namespace ObroFen.Classes
                 newCorrRecordID = response.NewRecordID;
                 if (record.CorrespondenceType != EnumCorrespondenceType.Blank)
                 {
-                    // Non-blank records take the name <newID><custCode>.txt.
-                    // CopyCorrespondenceFile builds the same name from the source file's
-                    // extension, so the two agree only for .txt sources.
-                    newCorrFileName = newCorrRecordID.ToString() + _custCode + ".txt";
+                    // Non-blank records take the name <newID><custCode> plus the source file's
+                    // extension, the same name CopyCorrespondenceFile builds, or .txt when the
+                    // source has none.
+                    string extension = System.IO.Path.GetExtension(prospectCorr.FileName);
+                    newCorrFileName = newCorrRecordID.ToString() + _custCode + (extension.Length > 0 ? extension : ".txt");
                 }
                 else
                 {
@@ -561,10 +562,10 @@ namespace ObroFen.Classes
                         {
                             TransferCorrespondence();
                             FinalizeProcess();
+                            // The prospect is deleted only once the conversion log is saved and
+                            // its correspondence has been transferred.
+                            DeleteProspect();
                         }
-                        // The prospect is deleted whenever the import succeeds, even if the
-                        // conversion log failed and no correspondence was transferred.
-                        DeleteProspect();
                     }
                     // This connection stays open through the transfer and remap steps and is
                     // closed once here.
