@@ -278,12 +278,21 @@ namespace ObroFen.ControllersInvoicing
                             //load the invoicing defaults for the selected filter parameters
                             defaultsHelper.LoadInvoicingDefaults(pastelUserID, salesManCode, costCode, multiStoreCode, taxRateNumber);
 
-                            //set the defaults model in the new document model instance
-                            instance.DefaultsInstance = defaultsHelper.InvoicingDefaultsInstance;
-                            instance.DefaultsInstance.Response = null;
+                            //check for error
+                            if (defaultsHelper.InvoicingDefaultsInstance.Response.RequestSuccessful)
+                            {
+                                //set the defaults model in the new document model instance
+                                instance.DefaultsInstance = defaultsHelper.InvoicingDefaultsInstance;
+                                instance.DefaultsInstance.Response = null;
 
-                            //set request status to true
-                            instance.Response = new ResponseStatus() { RequestSuccessful = true };
+                                //set request status to true
+                                instance.Response = new ResponseStatus() { RequestSuccessful = true };
+                            }
+                            else
+                            {
+                                //set the response and indicate that an error occured
+                                instance.Response = new ResponseStatus() { ResponseError = defaultsHelper.InvoicingDefaultsInstance.Response.ResponseError };
+                            }
                         }
                     }
                 }
