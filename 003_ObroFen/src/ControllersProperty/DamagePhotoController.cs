@@ -100,6 +100,7 @@ namespace ObroFen.ControllersProperty
 		}
 
 		[HttpPost]
+		[Authorize]
 		[Route("{dataSetCode}/{damageGUID}")]
 		public async Task<ResponseStatus> Post(string dataSetCode, string damageGUID)
 		{
