@@ -115,6 +115,10 @@ namespace ObroFen.ControllersRelations
                     CorrespondenceModel corrRecordModel = corrTextFileModel.CorrespondenceRecord;
                     CorrespondenceTable corrTable = new CorrespondenceTable((EnumPersonType)personType, zalvoviaDataSet);
 
+                    // An existing record keeps the file name stored in its row, not one from the request.
+                    if (corrRecordModel.ID != 0)
+                        corrRecordModel.FileName = corrTable.GetCorrespondenceRecord(corrRecordModel.ID).FileName;
+
                     response = corrTable.SaveCorrespondence(corrRecordModel, personCode);
                     if (response.RequestSuccessful)
                     {
@@ -133,9 +137,9 @@ namespace ObroFen.ControllersRelations
 
                         if (corrRecordModel.ID == 0)
                             corrTable.UpdateCorrespondenceFileName(response.NewRecordID, fileName);
-
-                        corrTable.CloseConnection();
                     }
+
+                    corrTable.CloseConnection();
                 }
                 else
                     response = ControllerHelper.GetDataSetRelationsOnlyResponse();
