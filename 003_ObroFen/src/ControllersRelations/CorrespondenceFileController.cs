@@ -98,7 +98,7 @@ namespace ObroFen.ControllersRelations
                             foreach (HttpContent fileContent in streamProvider.Contents)
                             {
                                 string originalFileName = fileContent.Headers.ContentDisposition.FileName.Trim(new char[] { '"' });
-                                string destinationFileName = System.DateTime.Now.ToString("dd-MM-yyyy HHmmss") + Path.GetExtension(originalFileName);
+                                string destinationFileName = System.DateTime.Now.ToString("dd-MM-yyyy HHmmss") + "-" + System.Guid.NewGuid().ToString("N") + Path.GetExtension(originalFileName);
 
                                 Stream fileStream = await fileContent.ReadAsStreamAsync();
                                 string docFilePath = zalvoviaDataSet.CorrespondencePath + DOCUMENT_CORRESPONDENCE_SUB_DIRECTORY + "\\";
@@ -177,7 +177,7 @@ namespace ObroFen.ControllersRelations
 
 				FileHelper fileHelper = new FileHelper(emailAttachmentsFilePath, attachmentFileName);
 
-                if (fileHelper.FileExists())
+                if ((attachmentFileName.IndexOfAny(Path.GetInvalidFileNameChars()) < 0) && fileHelper.FileExists())
                 {
                     Stream fileStream = fileHelper.ReadFileToStream();
 
