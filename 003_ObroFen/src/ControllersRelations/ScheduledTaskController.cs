@@ -70,10 +70,11 @@ namespace ObroFen.ControllersRelations {
                     scheduleTable.CloseConnection();
 
                     if (loadUserList) {
-                        // This user table is never closed here, unlike the one in the list
-                        // endpoint.
+                        // This user table is closed once the list is loaded, like the one in the
+                        // list endpoint.
                         ZalvoviaUserTableRelations zalvoviaUserTable = new ZalvoviaUserTableRelations(zalvoviaDataSet);
                         scheduledTaskModel.ZalvoviaUsers = zalvoviaUserTable.GetAllZalvoviaUsers().ZalvoviaUserModelList;
+                        zalvoviaUserTable.CloseConnection();
                     }
 
                     // The note is read from a file only for completed tasks flagged as file-backed
