@@ -714,6 +714,7 @@ namespace PastelDBContext.Classes
                                 // delivery code is used as the default. That address supplies
                                 // telephone and fax here, and the contact, address lines and sales
                                 // code later. If there is none, those fallbacks are left unset.
+                                _pastelCustomerDeliveryAddress = null;
                                 if (_pastelCustomer.DeliveryAddresses.Count > 0)
                                 {
                                     foreach (DeliveryAddress deliveryAddress in _pastelCustomer.DeliveryAddresses)
@@ -1078,6 +1079,7 @@ namespace PastelDBContext.Classes
             if (_documentHeaderModel.DocumentLines.Count > 0)
             {
                 _pastelHistoryLines = new List<HistoryLine>();
+                _currentLineIndex = 0;
 
                 _pastelTaxParameters = new TaxParameters(CompanyManager.CurrentCompany);
 
