@@ -237,11 +237,15 @@ namespace PastelDBContext.Classes
                         SupplierTableProperty supplierTableProperty = new SupplierTableProperty(zalvoviaDataSet);
 
                         supplierTableProperty.LoadSingleSupplierDetails(supplierModel);
+
+                        supplierTableProperty.CloseConnection();
                         break;
                     case EnumZalvoviaClient.ID44_Links:
                         SupplierTableRelations supplierTableRelations = new SupplierTableRelations(zalvoviaDataSet);
 
                         supplierTableRelations.LoadSingleSupplierDetails(supplierModel);
+
+                        supplierTableRelations.CloseConnection();
                         break;
                 }
             }
@@ -332,6 +336,7 @@ namespace PastelDBContext.Classes
                     {
                         SupplierTableProperty supplierTableProperty = new SupplierTableProperty(zalvoviaDataSet);
                         supplierCategoryServices = supplierTableProperty.GetSupplierCategoriesServices("");
+                        supplierTableProperty.CloseConnection();
                     }
 
                     // Both "none" and a negative filterType mean no filter. Otherwise the value is
