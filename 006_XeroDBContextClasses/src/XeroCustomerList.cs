@@ -317,7 +317,9 @@ namespace XeroDBContext.Classes
                     {
                         // Checked before building the next customer, so no lookup is spent on a
                         // row that would not fit the page.
-                        if (customers.Count == pageSize)
+                        // When paging by name the page is closed only at a change of name, so
+                        // contacts sharing the last name are never split across pages.
+                        if (customers.Count >= pageSize && (searchType != 1 || customers.Count == 0 || TryParseHelper.TryParseString(row["ContactName"]).Trim().ToLower() != customers[customers.Count - 1].Description.Trim().ToLower()))
                         {
                             break;
                         }

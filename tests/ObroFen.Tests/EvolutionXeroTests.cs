@@ -399,6 +399,13 @@ namespace ObroFen.Tests
             Assert.Equal(new[] { "C01" }, Codes(next["CustomerModelList"]));
             Assert.True((bool)next["LastPage"]);
             Assert.Equal(new[] { "A01", "C01" }, Codes(grouped["CustomerModelList"]));
+
+            // A page by name takes every contact that shares its last name, so none is skipped on the next page.
+            Contact(mirror, "T2", "A01", "Alpha");
+            Contact(mirror, "T2", "B01", "Beta");
+            Contact(mirror, "T2", "C01", "Beta");
+            XeroDataSet("XEROCL2N", 0, mirror, "T2");
+            Assert.Equal(new[] { "A01", "B01", "C01" }, Codes(_service.Get(Customers("XEROCL2N", false, false, false, filterType: 1))["CustomerModelList"]).OrderBy(c => c));
         }
 
         [Fact]
