@@ -407,8 +407,9 @@ namespace XeroDBContext.Classes
                     foreach (DataRow row in customerTable.Rows)
                     {
                         // Checked before building a customer, so no lookup is spent on a row
-                        // beyond the page.
-                        if (customers.Count == pageSize)
+                        // beyond the page. A name search keeps reading rows that share the last
+                        // listed name, so that name is never split across two pages.
+                        if (customers.Count >= pageSize && (searchType != 1 || customers.Count == 0 || TryParseHelper.TryParseString(row["ContactName"]).Trim().ToLower() != customers[customers.Count - 1].Description.Trim().ToLower()))
                         {
                             break;
                         }
