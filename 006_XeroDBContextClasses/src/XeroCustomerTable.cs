@@ -236,6 +236,8 @@ namespace XeroDBContext.Classes
                 customerTableRelations.LoadPersonStatusValues(customerModels);
                 customerTableRelations.LoadLinkedObjectInstances(customerModels);
                 customerTableRelations.CloseConnection();
+
+                xeroCustomerList.CloseConnection();
             }
             catch (Exception ex)
             {
