@@ -411,7 +411,9 @@ namespace XeroDBContext.Classes
                     {
                         // Stops at a full page rather than at the end of the rows, so the detail
                         // lookup below runs only for rows that can still make it onto this page.
-                        if (supplierModelList.Count == pageSize)
+                        // A name search keeps reading rows that share the last listed name, so
+                        // that name is never split across two pages.
+                        if (supplierModelList.Count >= pageSize && (searchType != 1 || supplierModelList.Count == 0 || TryParseHelper.TryParseString(row["ContactName"]).Trim().ToLower() != supplierModelList[supplierModelList.Count - 1].Description.Trim().ToLower()))
                         {
                             break;
                         }
