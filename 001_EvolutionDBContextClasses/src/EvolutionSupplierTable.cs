@@ -491,6 +491,11 @@ namespace EvolutionDBContext.Classes
                         // removing the check instead would repeat the last row of each page.
                         query += " WHERE Account >= @lastValue";
                         parameters.Add(new Parameter("lastValue", lastValue, SqlDbType.VarChar));
+                        if (filterValue.Length > 0)
+                        {
+                            query += " AND Account LIKE @filterValue + '%'";
+                            parameters.Add(new Parameter("filterValue", filterValue, SqlDbType.VarChar));
+                        }
                         break;
                     case 1:
                         if (filterValue.Length > 0)
