@@ -54,9 +54,15 @@ namespace EvolutionDBContext.Classes
                 parameters.Add(parameter);
             }
 
-            // The status returned by GetRows is discarded, so a failed query reaches the caller as
-            // a null or empty table.
+            // A failed connection or query, which leaves the table without columns, is raised as an
+            // exception so the caller records it in its status. An empty result is no failure.
             DataTable dataTable = GetRows(query, parameters, out var responseStatus);
+
+            if (!responseStatus.RequestSuccessful && dataTable.Columns.Count == 0)
+            {
+                throw new Exception(responseStatus.ResponseError);
+            }
+
             return dataTable;
         }
 
