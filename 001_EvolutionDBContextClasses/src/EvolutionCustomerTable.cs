@@ -981,11 +981,13 @@ namespace EvolutionDBContext.Classes
                     case ObroFenSettings.Classes.EnumZalvoviaClient.EVOLUTIONPROPERTY:
                         SeldeMex.Property.CustomerTableProperty customerTableProperty = new SeldeMex.Property.CustomerTableProperty(zalvoviaDataSet);
                         customerTableProperty.LoadSingleCustomerDetails(customerModel);
+                        customerTableProperty.CloseConnection();
                         break;
 
                     case ObroFenSettings.Classes.EnumZalvoviaClient.EVOLUTIONPERSONS:
                         SeldeMex.Relations.CustomerTableRelations customerTableRelations = new SeldeMex.Relations.CustomerTableRelations(zalvoviaDataSet);
                         customerTableRelations.LoadSingleCustomerDetails(customerModel);
+                        customerTableRelations.CloseConnection();
                         break;
                 }
             }

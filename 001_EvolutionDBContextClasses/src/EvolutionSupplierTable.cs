@@ -475,6 +475,7 @@ namespace EvolutionDBContext.Classes
             {
                 SupplierTableProperty supplierTableProperty = new SupplierTableProperty(zalvoviaDataSet);
                 supplierCategoryServices = supplierTableProperty.GetSupplierCategoriesServices("");
+                supplierTableProperty.CloseConnection();
             }
 
             // Paging only applies when both a page size and a last value are given. With a
@@ -1062,6 +1063,7 @@ namespace EvolutionDBContext.Classes
                     {
                         SupplierTableProperty supplierTableProperty = new SupplierTableProperty(zalvoviaDataSet);
                         supplierCategoryServices = supplierTableProperty.GetSupplierCategoriesServices("");
+                        supplierTableProperty.CloseConnection();
                     }
 
                     // The literal "none" from the caller means no filter, and so does a negative

@@ -191,10 +191,12 @@ namespace PastelDBContext.Classes
                     case EnumZalvoviaClient.Students:
                         CustomerTableProperty customerTableProperty = new CustomerTableProperty(zalvoviaDataSet);
                         customerTableProperty.LoadSingleCustomerDetails(customerModel);
+                        customerTableProperty.CloseConnection();
                         break;
                     case EnumZalvoviaClient.Relations:
                         CustomerTableRelations customerTableRelations = new CustomerTableRelations(zalvoviaDataSet);
                         customerTableRelations.LoadSingleCustomerDetails(customerModel);
+                        customerTableRelations.CloseConnection();
                         break;
                 }
             }

@@ -179,8 +179,9 @@ namespace XeroDBContext.Classes
                 // the big query datareader connection isn't interrupted.
                 if (zalvoviaDataSet.ZalvoviaClientID == EnumZalvoviaClient.Property)
                 {
-                    supplierCategoryServices = new SupplierTableProperty(zalvoviaDataSet)
-                        .GetSupplierCategoriesServices("");
+                    SupplierTableProperty supplierTableProperty = new SupplierTableProperty(zalvoviaDataSet);
+                    supplierCategoryServices = supplierTableProperty.GetSupplierCategoriesServices("");
+                    supplierTableProperty.CloseConnection();
                 }
 
                 // "none" is treated as no search. A negative search type also clears the search
