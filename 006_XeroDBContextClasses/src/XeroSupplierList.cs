@@ -255,8 +255,10 @@ namespace XeroDBContext.Classes
                     foreach (DataRow row in dataTable.Rows)
                     {
                         // Stops once the page is full; rows removed by the continuation or
-                        // category filters do not count toward the page.
-                        if (supplierModels.Count == pageSize)
+                        // category filters do not count toward the page. A name search keeps
+                        // reading rows that share the last listed name, so that name is never
+                        // split across two pages.
+                        if (supplierModels.Count >= pageSize && (searchType != 1 || supplierModels.Count == 0 || TryParseHelper.TryParseString(row["ContactName"]).Trim().ToLower() != supplierModels[supplierModels.Count - 1].Description.Trim().ToLower()))
                         {
                             break;
                         }
