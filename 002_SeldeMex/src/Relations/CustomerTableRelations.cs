@@ -38,7 +38,7 @@ namespace SeldeMex.Relations
                     // The LEFT JOIN keeps master rows that have no details row, so the detail
                     // columns can come back as DBNull and the TryParse helpers must cope with
                     // that.
-                    query = "SELECT CM.*, CD.* FROM CustomerMaster CM " +
+                    query = "SELECT CM.*, CD.*, CD.Category AS DetailsCategory FROM CustomerMaster CM " +
                             "LEFT JOIN CustomerDetails CD ON CM.Number = CD.CustCode ";
                 }
                 else
@@ -124,7 +124,7 @@ namespace SeldeMex.Relations
                 Website = TryParseHelper.TryParseString(row["Website"]),
                 LocationWWW = TryParseHelper.TryParseString(row["LocationWWW"]),
                 LocationPath = TryParseHelper.TryParseString(row["LocationPath"]),
-                Category = TryParseHelper.TryParseInt(row["Category"]),
+                Category = TryParseHelper.TryParseInt(row.Table.Columns.Contains("DetailsCategory") ? row["DetailsCategory"] : row["Category"]),
                 EmailSMSOption = TryParseHelper.TryParseInt(row["EmailSMSOption"]),
                 FlaggedUser = TryParseHelper.TryParseString(row["FlagedUser"]),
                 FlagPriority = TryParseHelper.TryParseInt(row["FlagPriority"]),

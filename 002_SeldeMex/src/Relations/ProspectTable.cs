@@ -43,7 +43,7 @@ namespace SeldeMex.Relations
             {
                 if (loadDetails)
                 {
-                    queryString = "SELECT PM.*, PD.* FROM ProspectMaster PM LEFT JOIN ProspectDetails PD ON PM.Number = PD.ProspCode";
+                    queryString = "SELECT PM.*, PD.*, PD.Category AS DetailsCategory FROM ProspectMaster PM LEFT JOIN ProspectDetails PD ON PM.Number = PD.ProspCode";
                 }
                 else
                 {
@@ -161,7 +161,7 @@ namespace SeldeMex.Relations
             prospectModel.ProspectDetailsInstance.Website = TryParseHelper.TryParseString(row["Website"]);
             prospectModel.ProspectDetailsInstance.LocationWWW = TryParseHelper.TryParseString(row["LocationWWW"]);
             prospectModel.ProspectDetailsInstance.LocationPath = TryParseHelper.TryParseString(row["LocationPath"]);
-            prospectModel.ProspectDetailsInstance.Category = TryParseHelper.TryParseInt(row["Category"]);
+            prospectModel.ProspectDetailsInstance.Category = TryParseHelper.TryParseInt(row.Table.Columns.Contains("DetailsCategory") ? row["DetailsCategory"] : row["Category"]);
             prospectModel.ProspectDetailsInstance.EmailSMSOption = TryParseHelper.TryParseInt(row["EmailSMSOption"]);
             prospectModel.ProspectDetailsInstance.Unsubscribe = TryParseHelper.TryParseBool(row["Unsubscribe"]);
             prospectModel.ProspectDetailsInstance.FlaggedUser = TryParseHelper.TryParseString(row["FlagedUser"]);
