@@ -475,6 +475,7 @@ namespace EvolutionDBContext.Classes
             {
                 SupplierTableProperty supplierTableProperty = new SupplierTableProperty(zalvoviaDataSet);
                 supplierCategoryServices = supplierTableProperty.GetSupplierCategoriesServices("");
+                supplierTableProperty.CloseConnection();
             }
 
             // Paging only applies when both a page size and a last value are given. With a
@@ -491,6 +492,11 @@ namespace EvolutionDBContext.Classes
                         // removing the check instead would repeat the last row of each page.
                         query += " WHERE Account >= @lastValue";
                         parameters.Add(new Parameter("lastValue", lastValue, SqlDbType.VarChar));
+                        if (filterValue.Length > 0)
+                        {
+                            query += " AND Account LIKE @filterValue + '%'";
+                            parameters.Add(new Parameter("filterValue", filterValue, SqlDbType.VarChar));
+                        }
                         break;
                     case 1:
                         if (filterValue.Length > 0)
@@ -1057,6 +1063,7 @@ namespace EvolutionDBContext.Classes
                     {
                         SupplierTableProperty supplierTableProperty = new SupplierTableProperty(zalvoviaDataSet);
                         supplierCategoryServices = supplierTableProperty.GetSupplierCategoriesServices("");
+                        supplierTableProperty.CloseConnection();
                     }
 
                     // The literal "none" from the caller means no filter, and so does a negative

@@ -43,7 +43,7 @@ namespace SeldeMex.Relations
             {
                 if (loadDetails)
                 {
-                    queryString = "SELECT PM.*, PD.* FROM ProspectMaster PM LEFT JOIN ProspectDetails PD ON PM.Number = PD.ProspCode";
+                    queryString = "SELECT PM.*, PD.*, PD.Category AS DetailsCategory FROM ProspectMaster PM LEFT JOIN ProspectDetails PD ON PM.Number = PD.ProspCode";
                 }
                 else
                 {
@@ -161,7 +161,7 @@ namespace SeldeMex.Relations
             prospectModel.ProspectDetailsInstance.Website = TryParseHelper.TryParseString(row["Website"]);
             prospectModel.ProspectDetailsInstance.LocationWWW = TryParseHelper.TryParseString(row["LocationWWW"]);
             prospectModel.ProspectDetailsInstance.LocationPath = TryParseHelper.TryParseString(row["LocationPath"]);
-            prospectModel.ProspectDetailsInstance.Category = TryParseHelper.TryParseInt(row["Category"]);
+            prospectModel.ProspectDetailsInstance.Category = TryParseHelper.TryParseInt(row.Table.Columns.Contains("DetailsCategory") ? row["DetailsCategory"] : row["Category"]);
             prospectModel.ProspectDetailsInstance.EmailSMSOption = TryParseHelper.TryParseInt(row["EmailSMSOption"]);
             prospectModel.ProspectDetailsInstance.Unsubscribe = TryParseHelper.TryParseBool(row["Unsubscribe"]);
             prospectModel.ProspectDetailsInstance.FlaggedUser = TryParseHelper.TryParseString(row["FlagedUser"]);
@@ -453,7 +453,12 @@ namespace SeldeMex.Relations
             param = new Parameter("isInactive", prospectDetails.IsInactive, System.Data.SqlDbType.Bit);
             parameters.Add(param);
 
-            ModifyRows(queryString, parameters);
+            ResponseStatus insertResponse = ModifyRows(queryString, parameters);
+
+            if (!insertResponse.RequestSuccessful)
+            {
+                throw new Exception("Error saving prospect details: " + insertResponse.ResponseError);
+            }
         }
 
         private void LoadPersonStatusDescriptions(ProspectModels prospectModels)
@@ -887,7 +892,15 @@ namespace SeldeMex.Relations
                         }
                     }
 
-                    SaveProspectDetails(prospCode, prospectModel.ProspectDetailsInstance);
+                    try
+                    {
+                        SaveProspectDetails(prospCode, prospectModel.ProspectDetailsInstance);
+                    }
+                    catch (Exception ex)
+                    {
+                        responseStatus.ResponseError = ex.Message;
+                        responseStatus.RequestSuccessful = false;
+                    }
 
                     responseStatus.NewRecordCode = prospCode;
                 }
@@ -921,7 +934,15 @@ namespace SeldeMex.Relations
                     }
                 }
 
-                SaveProspectDetails(prospectModel.Code, prospectModel.ProspectDetailsInstance);
+                try
+                {
+                    SaveProspectDetails(prospectModel.Code, prospectModel.ProspectDetailsInstance);
+                }
+                catch (Exception ex)
+                {
+                    responseStatus.ResponseError = ex.Message;
+                    responseStatus.RequestSuccessful = false;
+                }
             }
 
             return responseStatus;
