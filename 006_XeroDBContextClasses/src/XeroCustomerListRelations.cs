@@ -69,7 +69,7 @@ namespace XeroDBContext.Classes
         {
             CustomerTableRelations customerTable = new CustomerTableRelations(_zalvoviaDataSet);
             _customerDetailsList = customerTable.GetAllCustomerDetails();
-            ((ZalvoviaTable)customerTable).CloseConnection();
+            customerTable.CloseConnection();
         }
 
         /// <summary>

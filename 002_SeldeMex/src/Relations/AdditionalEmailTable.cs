@@ -202,7 +202,7 @@ namespace SeldeMex.Relations
             parameters.Add(parameter);
             parameter = new Parameter("remarks", additionalEmailModel.Remarks, SqlDbType.VarChar);
             parameters.Add(parameter);
-            parameter = new Parameter("defaultValue", (object)additionalEmailModel.Default, SqlDbType.Bit);
+            parameter = new Parameter("defaultValue", additionalEmailModel.Default, SqlDbType.Bit);
             parameters.Add(parameter);
             parameter = new Parameter("idNumber", additionalEmailModel.IdNumber, SqlDbType.VarChar);
             parameters.Add(parameter);
@@ -210,7 +210,7 @@ namespace SeldeMex.Relations
             parameters.Add(parameter);
             parameter = new Parameter("fax", additionalEmailModel.Fax, SqlDbType.VarChar);
             parameters.Add(parameter);
-            parameter = new Parameter("sendEmail", (object)additionalEmailModel.SendEmail, SqlDbType.Bit);
+            parameter = new Parameter("sendEmail", additionalEmailModel.SendEmail, SqlDbType.Bit);
             parameters.Add(parameter);
 
             // An empty address line is stored as NULL rather than an empty string; a null Address
@@ -273,7 +273,7 @@ namespace SeldeMex.Relations
             // Number 0 marks a new record, so the insert query gets no @number parameter.
             if (additionalEmailModel.Number != 0)
             {
-                parameter = new Parameter("number", (object)additionalEmailModel.Number, SqlDbType.Int);
+                parameter = new Parameter("number", additionalEmailModel.Number, SqlDbType.Int);
                 parameters.Add(parameter);
             }
 
@@ -339,7 +339,7 @@ namespace SeldeMex.Relations
             AdditionalEmailModel additionalEmailModel = new AdditionalEmailModel();
             List<Parameter> parameters = new List<Parameter>();
             string query = "SELECT * FROM " + GetTableName() + " WHERE Number = @id";
-            Parameter parameter = new Parameter("id", (object)id, SqlDbType.Int);
+            Parameter parameter = new Parameter("id", id, SqlDbType.Int);
             parameters.Add(parameter);
             var dataTable = GetRows(query, parameters, out ResponseStatus responseStatus);
             if (responseStatus.RequestSuccessful)

@@ -176,7 +176,7 @@ namespace SeldeMex.Relations
                 correspondenceModel.RecordedDate = DateTime.ParseExact(correspondenceModel.RecordedDateString, "yyyyMMdd", CultureInfo.InvariantCulture);
             }
 
-            Parameter parameter = new Parameter("date", (object)correspondenceModel.RecordedDate, SqlDbType.Date);
+            Parameter parameter = new Parameter("date", correspondenceModel.RecordedDate, SqlDbType.Date);
             parameters.Add(parameter);
 
             // RecordedTimeString carries a full timestamp, yyyyMMddHHmmss, so "20240315143000"
@@ -186,7 +186,7 @@ namespace SeldeMex.Relations
                 correspondenceModel.RecordedTime = DateTime.ParseExact(correspondenceModel.RecordedTimeString, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
             }
 
-            parameter = new Parameter("time", (object)correspondenceModel.RecordedTime, SqlDbType.DateTime);
+            parameter = new Parameter("time", correspondenceModel.RecordedTime, SqlDbType.DateTime);
             parameters.Add(parameter);
             parameter = new Parameter("type", CorrespondenceTypeHelper.GetCorrespondenceTypeString(correspondenceModel.CorrespondenceType), SqlDbType.VarChar);
             parameters.Add(parameter);
@@ -221,7 +221,7 @@ namespace SeldeMex.Relations
             parameters.Add(parameter);
             parameter = new Parameter("fileName", correspondenceModel.FileName, SqlDbType.VarChar);
             parameters.Add(parameter);
-            parameter = new Parameter("read", (object)correspondenceModel.Read, SqlDbType.Bit);
+            parameter = new Parameter("read", correspondenceModel.Read, SqlDbType.Bit);
             parameters.Add(parameter);
             parameter = new Parameter("requestedBy", correspondenceModel.RequestedBy, SqlDbType.VarChar);
             parameters.Add(parameter);
@@ -232,7 +232,7 @@ namespace SeldeMex.Relations
             {
                 parameter = new Parameter("flaggedUser", correspondenceModel.FlaggedUser, SqlDbType.VarChar);
                 parameters.Add(parameter);
-                parameter = new Parameter("flagPriority", (object)correspondenceModel.FlagPriority, SqlDbType.Int);
+                parameter = new Parameter("flagPriority", correspondenceModel.FlagPriority, SqlDbType.Int);
                 parameters.Add(parameter);
                 parameter = new Parameter("flaggedItemId", correspondenceModel.FlaggedItemID, SqlDbType.VarChar);
                 parameters.Add(parameter);
@@ -247,12 +247,12 @@ namespace SeldeMex.Relations
                 parameters.Add(parameter);
             }
 
-            parameter = new Parameter("isText", (object)correspondenceModel.IsText, SqlDbType.Bit);
+            parameter = new Parameter("isText", correspondenceModel.IsText, SqlDbType.Bit);
             parameters.Add(parameter);
 
             if (correspondenceModel.ID != 0)
             {
-                parameter = new Parameter("number", (object)correspondenceModel.ID, SqlDbType.Int);
+                parameter = new Parameter("number", correspondenceModel.ID, SqlDbType.Int);
                 parameters.Add(parameter);
             }
 
@@ -304,7 +304,7 @@ namespace SeldeMex.Relations
             List<Parameter> parameters = new List<Parameter>();
             string query = "SELECT * FROM " + GetTableName() + " WHERE Number = @id";
 
-            Parameter parameter = new Parameter("id", (object)id, SqlDbType.Int);
+            Parameter parameter = new Parameter("id", id, SqlDbType.Int);
             parameters.Add(parameter);
 
             var dataTable = GetRows(query, parameters, out ResponseStatus responseStatus);
@@ -358,7 +358,7 @@ namespace SeldeMex.Relations
             List<Parameter> parameters = new List<Parameter>();
             Parameter parameter = new Parameter("fileName", fileName, SqlDbType.VarChar);
             parameters.Add(parameter);
-            parameter = new Parameter("id", (object)id, SqlDbType.Int);
+            parameter = new Parameter("id", id, SqlDbType.Int);
             parameters.Add(parameter);
             ModifyRows(query, parameters);
         }
@@ -368,9 +368,9 @@ namespace SeldeMex.Relations
             // The int ID is sent as VarChar because the FlaggedItemId column stores text.
             string query = "UPDATE " + GetTableName() + " SET FlaggedItemID = @flaggedItemID WHERE Number = @id";
             List<Parameter> parameters = new List<Parameter>();
-            Parameter parameter = new Parameter("flaggedItemID", (object)flaggedItemID, SqlDbType.VarChar);
+            Parameter parameter = new Parameter("flaggedItemID", flaggedItemID, SqlDbType.VarChar);
             parameters.Add(parameter);
-            parameter = new Parameter("id", (object)id, SqlDbType.Int);
+            parameter = new Parameter("id", id, SqlDbType.Int);
             parameters.Add(parameter);
             ModifyRows(query, parameters);
         }
