@@ -124,7 +124,7 @@ namespace ObroFen.ControllersRelations
                     {
                         if (corrRecordModel.ID == 0)
                         {
-                            if (personType == 2)     //prospects
+                            if (personType == (int)EnumPersonType.Prospect)
                                 fileName = "PROSP";
 
                             fileName = fileName + response.NewRecordID.ToString() + personCode + ".txt";
