@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the service on this machine: the SQL Server stand-in (stubs/SqlServer) on 127.0.0.1:14330 over the databases
-# in ./data (the settings database made from 003's schema script on first start), then the host (stubs/Host) on
+# in ./data (the settings database made from ObroFen's schema script on first start), then the host (stubs/Host) on
 # https://127.0.0.1:PORT/ (default 8443) with a self-signed certificate made when there is none.
 # Usage: ./start.sh [port]        Run a script against a database: ./start.sh sql DATABASE SCRIPT.sql
 set -e
@@ -12,7 +12,7 @@ if [ "${1:-}" = "sql" ]; then
   exec "${standin[@]}" run data "$2" "$3"
 fi
 dotnet build stubs/Host/ObroFenHost.csproj -nologo -v q >/dev/null
-"${standin[@]}" serve 14330 data ObroFenSettings=003_ObroFen/Database/SettingsDB.sql > data/sqlserver.log 2>&1 &
+"${standin[@]}" serve 14330 data ObroFenSettings=ObroFen/Database/SettingsDB.sql > data/sqlserver.log 2>&1 &
 pid=$!
 trap 'kill $pid 2>/dev/null' EXIT
 until grep -q listening data/sqlserver.log 2>/dev/null; do

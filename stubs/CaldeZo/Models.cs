@@ -1,4 +1,4 @@
-// Stands in for CaldeZo.Models (the Xero companion's contact models): only the members 006 calls.
+// Stands in for CaldeZo.Models (the Xero companion's contact models): only the members XeroDBContext calls.
 using System.Collections.Generic;
 
 namespace CaldeZo.Models

@@ -1,5 +1,5 @@
 -- Stands in for the Xero companion's mirror database (a SQL Server database of synced Xero data): only what the
--- code reads. Contacts is read by 006 (XeroCustomerList/XeroSupplierList and their Relations variants) and by
+-- code reads. Contacts is read by XeroDBContext (XeroCustomerList/XeroSupplierList and their Relations variants) and by
 -- CaldeZo's ContactsTable; the other tables by ContactsTable / ContactGroupsTable. Child rows point at
 -- Contacts.ContactID. AddressType: 'POBOX' | 'STREET'; PhoneNumberType: 'PHONE' (or Xero's 'DEFAULT') | 'FAX' | 'MOBILE'.
 CREATE TABLE Contacts (

@@ -1,4 +1,4 @@
--- Stands in for the Evolution company database's schema: only the tables and columns 001_EvolutionDBContextClasses reads and updates.
+-- Stands in for the Evolution company database's schema: only the tables and columns EvolutionDBContext reads and updates.
 
 CREATE TABLE Client (
     DCLink int IDENTITY(1,1) NOT NULL PRIMARY KEY,

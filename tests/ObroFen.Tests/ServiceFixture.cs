@@ -39,11 +39,11 @@ namespace ObroFen.Tests
             Directory.CreateDirectory(DataFolder);
             SqlPort = FreePort();
 
-            RunStandIn("run", DataFolder, "ObroFenSettings", Path.Combine(Root, "003_ObroFen", "Database", "SettingsDB.sql"));
+            RunStandIn("run", DataFolder, "ObroFenSettings", Path.Combine(Root, "ObroFen", "Database", "SettingsDB.sql"));
             _sqlServer = StartStandIn("serve", SqlPort.ToString(), DataFolder);
 
             string config = Path.Combine(DataFolder, "Web.config");
-            File.WriteAllText(config, File.ReadAllText(Path.Combine(Root, "003_ObroFen", "Web.config"))
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(Root, "ObroFen", "Web.config"))
                 .Replace("127.0.0.1,14330", "127.0.0.1," + SqlPort));
             Client = new HttpClient(ObroFenHost.AppHost.Start(config)) { BaseAddress = new Uri("https://localhost/") };
 
@@ -55,7 +55,7 @@ namespace ObroFen.Tests
         private static string FindRoot()
         {
             var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "003_ObroFen"))) dir = dir.Parent;
+            while (!Directory.Exists(Path.Combine(dir.FullName, "ObroFen"))) dir = dir.Parent;
             return dir.FullName;
         }
 
@@ -127,7 +127,7 @@ namespace ObroFen.Tests
         public int CreateDataSet(string code, int zalvoviaClientID, int thirdPartyInterface, bool usesZalvovia, string pastelPath = "")
         {
             string database = "DS_" + code;
-            RunStandIn("run", DataFolder, database, Path.Combine(Root, "002_SeldeMex", "Database", "ZalvoviaDB.sql"));
+            RunStandIn("run", DataFolder, database, Path.Combine(Root, "SeldeMex", "Database", "ZalvoviaDB.sql"));
             string correspondencePath = Path.Combine(DataFolder, "corr_" + code) + "/";
             Directory.CreateDirectory(correspondencePath);
             int id = Convert.ToInt32(Sql("ObroFenSettings",
