@@ -552,8 +552,8 @@ namespace EvolutionDBContext.Classes
             // Filter:
             if (pageSize > 0 && lastValue.Length > 0)
             {
-                // A filterType other than 0 or 1 appends no WHERE here, yet whereClause is still
-                // set to true.
+                // A filterType other than 0 or 1 (no filter) only starts the page from the last
+                // value.
                 switch (filterType)
                 {
                     case 0: // By code beginning.
@@ -581,6 +581,11 @@ namespace EvolutionDBContext.Classes
                             query += " WHERE Account >= @lastValue";
                             parameters.Add(new Parameter("lastValue", lastValue, SqlDbType.VarChar));
                         }
+                        break;
+
+                    default:
+                        query += " WHERE Account >= @lastValue";
+                        parameters.Add(new Parameter("lastValue", lastValue, SqlDbType.VarChar));
                         break;
                 }
                 whereClause = true;

@@ -479,8 +479,7 @@ namespace EvolutionDBContext.Classes
             }
 
             // Paging only applies when both a page size and a last value are given. With a
-            // filterType other than 0 or 1, no condition is added here, yet whereClause is still
-            // set, so the branch clause below is joined with " AND" straight after the table name.
+            // filterType other than 0 or 1 (no filter), the page only starts from the last value.
             if (pageSize > 0 && lastValue.Length > 0)
             {
                 switch (filterType)
@@ -513,6 +512,10 @@ namespace EvolutionDBContext.Classes
                         }
                         else
                             query += " WHERE Account >= @lastValue";
+                        parameters.Add(new Parameter("lastValue", lastValue, SqlDbType.VarChar));
+                        break;
+                    default:
+                        query += " WHERE Account >= @lastValue";
                         parameters.Add(new Parameter("lastValue", lastValue, SqlDbType.VarChar));
                         break;
                 }

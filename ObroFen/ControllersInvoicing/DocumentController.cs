@@ -32,6 +32,7 @@ namespace ObroFen.ControllersInvoicing
                         //load customer from Pastel Evolution database
                         var evoCustomerTable = new EvolutionDBContext.Classes.EvolutionCustomerTable(pastelEvoSetting, false, true);
                         instance = evoCustomerTable.GetCustomerByCode(zalvoviaDataSet, customerCode, false, false, false);
+                        evoCustomerTable.CloseConnection();
                     }
                     break;
             }
@@ -71,6 +72,7 @@ namespace ObroFen.ControllersInvoicing
                         //load supplier from Pastel Evolution database
                         var evoSupplierTable = new EvolutionDBContext.Classes.EvolutionSupplierTable(pastelEvoSetting, false, true);
                         instance = evoSupplierTable.GetSupplierByCode(zalvoviaDataSet, supplierCode, false, false);
+                        evoSupplierTable.CloseConnection();
                     }
                     break;
             }

@@ -42,6 +42,7 @@ namespace ObroFen.ControllersProperty
 						{
 							EvolutionCustomerTable EvolutionCustomerTable = new EvolutionCustomerTable(pastelevoSetting, false, true);
 							customerModel = EvolutionCustomerTable.GetCustomerByCode(zalvoviaDataSet, custCode, false, false, true);
+							EvolutionCustomerTable.CloseConnection();
 							if (customerModel.Response.RequestSuccessful)
 							{
 								currentBalance = customerModel.CurrentBalance;

@@ -45,6 +45,7 @@ namespace ObroFen.ControllersProperty {
                     if (pastelEvoSetting.Response.RequestSuccessful) {
                         EvolutionCustomerTable evoCustomerTable = new EvolutionCustomerTable(pastelEvoSetting, false, true);
                         CustomerModel evoCustomerModel = evoCustomerTable.GetCustomerByCode(zalvoviaDataSet, custCode, false, false, false);
+                        evoCustomerTable.CloseConnection();
 
                         if (evoCustomerModel.Response.RequestSuccessful) {
                             result = evoCustomerModel.Description;
@@ -267,12 +268,13 @@ namespace ObroFen.ControllersProperty {
                 if (zalvoviaDataSet.UsesZalvovia) {
                     SnagListInspectionHeaderTable snagListInspectionHeaderTable = new SnagListInspectionHeaderTable(zalvoviaDataSet);
                     // The stored record is read to decide whether editing is allowed, because
-                    // completed inspections cannot be changed. The body is then saved as sent, and
-                    // the ID in the route is used only for this check.
+                    // completed inspections cannot be changed. The body is then saved under the ID
+                    // in the route, the record that was checked.
                     SnagListInspectionHeader existingWorkOrder = snagListInspectionHeaderTable.GetSnagListInspectionByID(snagListInspectionID, false);
                     // The Completed flag comes from the stored record, not from the request body,
                     // so a client cannot unlock an inspection by sending Completed as false.
                     if (!existingWorkOrder.Completed) {
+                        snagListInspection.SnagListInspectionID = snagListInspectionID;
                         result = snagListInspectionHeaderTable.SaveSnagListInspection(snagListInspection, true);
                     } else {
                         result.ResponseError = "Snag List Inspection with ID " + snagListInspectionID.ToString() + " has been completed and cannot be edited.";

@@ -287,8 +287,8 @@ namespace SeldeMex.Property
 		}
 
 		/// <summary>
-		/// The related tables are written only after the master save succeeds. Their results are
-		/// not checked, so a failure there still returns the master's status.
+		/// The related tables are written only after the master save succeeds. Each of them is
+		/// written, and the first that fails is returned in place of the master's status.
 		/// </summary>
 		public ResponseStatus SaveZalvoviaCustomer(CustomerModel customerModel, string code)
 		{
@@ -296,9 +296,10 @@ namespace SeldeMex.Property
 
 			if (response.RequestSuccessful)
 			{
-				SaveCorporateCustomer(code, customerModel.CorporateCustomer);
-				SaveMonthlyBilling(code, customerModel.UseMonthlyBilling);
-				SaveCustomerTaxReferenceNumber(code, customerModel.TaxRefNo);
+				List<ResponseStatus> relatedResponses = new List<ResponseStatus>();
+				relatedResponses.Add(SaveCorporateCustomer(code, customerModel.CorporateCustomer));
+				relatedResponses.Add(SaveMonthlyBilling(code, customerModel.UseMonthlyBilling));
+				relatedResponses.Add(SaveCustomerTaxReferenceNumber(code, customerModel.TaxRefNo));
 
 				// With no details object, default details are saved, so every saved customer gets
 				// a CustomerDetails row.
@@ -308,7 +309,8 @@ namespace SeldeMex.Property
 						CustCode = code,
 					};
 
-				SaveCustomerDetails(code, customerModel.CustomerDetailsPropertyInstance);
+				relatedResponses.Add(SaveCustomerDetails(code, customerModel.CustomerDetailsPropertyInstance));
+				response = relatedResponses.Find(r => !r.RequestSuccessful) ?? response;
 			}
 
 			return response;
@@ -318,7 +320,7 @@ namespace SeldeMex.Property
 		/// Delete-then-insert keeps at most one row per code, and clearing the flag leaves none.
 		/// The same parameter list serves both statements.
 		/// </summary>
-		public void SaveCorporateCustomer(string code, bool corporateCustomer)
+		public ResponseStatus SaveCorporateCustomer(string code, bool corporateCustomer)
 		{
 			string query = "DELETE FROM CorporateCustomer WHERE ClientCode = @code";
 			List<Parameter> parameters = new List<Parameter>();
@@ -326,14 +328,17 @@ namespace SeldeMex.Property
 			parameters.Add(parameter);
 			ModifyRows(query, parameters);
 
+			// With the flag cleared, the delete alone is the save.
+			ResponseStatus response = new ResponseStatus { RequestSuccessful = true };
 			if (corporateCustomer)
 			{
 				query = "INSERT INTO CorporateCustomer(ClientCode) VALUES(@code)";
-				ModifyRows(query, parameters);
+				response = ModifyRows(query, parameters);
 			}
+			return response;
 		}
 
-		public void SaveMonthlyBilling(string code, bool useMonthlyBilling)
+		public ResponseStatus SaveMonthlyBilling(string code, bool useMonthlyBilling)
 		{
 			string query = "DELETE FROM CustomerMonthlyBillingDetails WHERE Number = @code";
 			List<Parameter> parameters = new List<Parameter>();
@@ -341,14 +346,17 @@ namespace SeldeMex.Property
 			parameters.Add(parameter);
 			ModifyRows(query, parameters);
 
+			// With the flag cleared, the delete alone is the save.
+			ResponseStatus response = new ResponseStatus { RequestSuccessful = true };
 			if (useMonthlyBilling)
 			{
 				query = "INSERT INTO CustomerMonthlyBillingDetails(Number) VALUES(@code)";
-				ModifyRows(query, parameters);
+				response = ModifyRows(query, parameters);
 			}
+			return response;
 		}
 
-		public void SaveCustomerTaxReferenceNumber(string code, string taxRefNo)
+		public ResponseStatus SaveCustomerTaxReferenceNumber(string code, string taxRefNo)
 		{
 			string query = "DELETE FROM CustomerTaxRef WHERE Number = @code";
 			List<Parameter> parameters = new List<Parameter>();
@@ -361,14 +369,14 @@ namespace SeldeMex.Property
 			query = "INSERT INTO CustomerTaxRef(Number, RefNum) VALUES(@code, @taxRefNo)";
 			parameter = new Parameter("taxRefNo", taxRefNo, SqlDbType.VarChar);
 			parameters.Add(parameter);
-			ModifyRows(query, parameters);
+			return ModifyRows(query, parameters);
 		}
 
 		/// <summary>
 		/// Replaces the whole details row. The CustCode inside customerDetails is ignored in favour
 		/// of code.
 		/// </summary>
-		public void SaveCustomerDetails(string code, CustomerDetailsProperty customerDetails)
+		public ResponseStatus SaveCustomerDetails(string code, CustomerDetailsProperty customerDetails)
 		{
 			string query = "DELETE FROM CustomerDetails WHERE CustCode = @code";
 			List<Parameter> parameters = new List<Parameter>();
@@ -387,7 +395,7 @@ namespace SeldeMex.Property
 			parameters.Add(parameter);
 			parameter = new Parameter("contractDay", customerDetails.ContractMonthStartDay, SqlDbType.Int);
 			parameters.Add(parameter);
-			ModifyRows(query, parameters);
+			return ModifyRows(query, parameters);
 		}
 
 		public void LoadLinkedObjectInstances(CustomerModels customerModels)

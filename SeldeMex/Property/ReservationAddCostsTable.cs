@@ -137,11 +137,15 @@ namespace SeldeMex.Property
 
         private ResponseStatus SaveNew(AdditionalCost addCost)
         {
-            var query = "INSERT INTO ReservationAdditionalCosts (ReservationNum, Type, RateCode, Qty, ExclCharge, InclCharge, Remarks, OldTaxSystem, TaxPerc, TaxCode) " +
+            var query = "INSERT INTO ReservationAdditionalCosts (ReservationNum, Type, RateCode, Qty, ExclCharge, InclCharge, Remarks, OldTaxSystem, TaxPerc, TaxCode) OUTPUT INSERTED.Id " +
                         "VALUES (@resNum, @type, @rateCode, @qty, @exclCharge, @inclCharge, @remarks, @oldTaxSystem, @taxPerc, @taxCode)";
 
             List<Parameter> parameters = GetAddCostParameters(addCost);
-            return ModifyRows(query, parameters);
+            // The new ID is kept on the entry, so a later Save updates it instead of inserting it
+            // again.
+            ResponseStatus response = SaveNewRecordIntScalar(query, parameters);
+            addCost.ID = response.NewRecordID;
+            return response;
         }
 
         private ResponseStatus UpdateExisting(AdditionalCost addCost)
@@ -268,8 +272,6 @@ namespace SeldeMex.Property
 
             foreach (var addCost in _addCosts)
             {
-                // New entries keep ID 0 after the insert, so calling Save again inserts them a
-                // second time.
                 if (addCost.ID == 0)
                 {
                     results = SaveNew(addCost);

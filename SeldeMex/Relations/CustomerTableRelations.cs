@@ -397,8 +397,8 @@ namespace SeldeMex.Relations
         /// <returns>Response</returns>
         public ResponseStatus SaveZalvoviaCustomer(CustomerModel customerModel, String code)
         {
-            // The details are written only after the master save succeeds. Failures while saving
-            // the details are not reflected in the returned response.
+            // The details are written only after the master save succeeds. A failure while saving
+            // them is returned in place of the master's status.
             ResponseStatus response = SaveCustomerMaster(customerModel, code);
 
             if (response.RequestSuccessful)
@@ -413,7 +413,11 @@ namespace SeldeMex.Relations
                 }
 
                 // Save customer details
-                SaveCustomerDetails(code, customerModel.CustomerDetailsRelationsInstance);
+                ResponseStatus detailsResponse = SaveCustomerDetails(code, customerModel.CustomerDetailsRelationsInstance);
+                if (!detailsResponse.RequestSuccessful)
+                {
+                    response = detailsResponse;
+                }
             }
 
             return response;
@@ -421,10 +425,10 @@ namespace SeldeMex.Relations
 
         /// <summary>
         /// Replaces the row by deleting then inserting, so at most one details row per code remains
-        /// when both succeed. The results of both ModifyRows calls are ignored, and no transaction
-        /// is visible here, so a failed insert leaves the customer with no details row.
+        /// when both succeed. The insert's status is returned; the delete's is ignored, and no
+        /// transaction is visible here, so a failed insert leaves the customer with no details row.
         /// </summary>
-        public void SaveCustomerDetails(String code, CustomerDetailsRelations customerDetails)
+        public ResponseStatus SaveCustomerDetails(String code, CustomerDetailsRelations customerDetails)
         {
             // Remove current record
             String query = "DELETE FROM CustomerDetails WHERE CustCode = @code";
@@ -520,7 +524,7 @@ namespace SeldeMex.Relations
             param = new Parameter("isInactive", customerDetails.IsInactive, SqlDbType.Bit);
             parameters.Add(param);
             
-            ModifyRows(query, parameters);
+            return ModifyRows(query, parameters);
         }
 
         /// <summary>

@@ -218,8 +218,10 @@ namespace SeldeMex.Relations
                     foreach (DataRow row in dataTable.Rows)
                     {
                         // The check comes before the row is read, so rows after the page are never
-                        // looked at. Filters apply per row, so a page may scan many rows.
-                        if (result.Count == pageSize)
+                        // looked at. Filters apply per row, so a page may scan many rows. A
+                        // description search keeps reading rows that share the last listed
+                        // description, so that description is never split across two pages.
+                        if (pageSize >= 0 && result.Count >= pageSize && (searchType != 1 || result.Count == 0 || TryParseHelper.TryParseString(row["Description"]).Trim().ToLower() != result[result.Count - 1].Description.Trim().ToLower()))
                         {
                             // We loaded enough records
                             break;

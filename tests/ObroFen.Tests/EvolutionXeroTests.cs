@@ -136,6 +136,7 @@ namespace ObroFen.Tests
             Assert.False((bool)first["LastPage"]);
             Assert.Equal(new[] { "B100" }, Codes(next["CustomerModelList"]));
             Assert.True((bool)next["LastPage"]);
+            Assert.Equal(new[] { "B100" }, Codes(_service.Get(Customers("EVOCL2", false, false, false, last: "A200"))["CustomerModelList"]));
             Assert.Equal(new[] { "B100" }, Codes(_service.Get(Customers("EVOCL2", false, false, false, "b", 0))["CustomerModelList"]));
             Assert.Equal(new[] { "A200" }, Codes(_service.Get(Customers("EVOCL2", false, false, false, "a", 0, "A100"))["CustomerModelList"]));
             Assert.Equal(new[] { "A200" }, Codes(_service.Get(Customers("EVOCL2", false, false, false, "a%26g", 1))["CustomerModelList"]));
@@ -188,6 +189,7 @@ namespace ObroFen.Tests
                 new[] { (string)one["Description"], (string)one["Telephone"], (string)one["Cellphone"], (string)one["Address"][0],
                     (string)one["UserFields"][0], (string)one["CategoryInstance"]["Description"] });
             Assert.Equal(new[] { "V003" }, Codes(next["SupplierModelList"]));
+            Assert.Equal(new[] { "V003" }, Codes(_service.Get(Suppliers("EVOSL1", false, false, last: "V002"))["SupplierModelList"]));
             Assert.Equal(new[] { "V003" }, Codes(_service.Get(Suppliers("EVOSL1", false, false, "d%20%26%20s", 1))["SupplierModelList"]));
         }
 

@@ -213,6 +213,10 @@ namespace ObroFen.Tests
             Assert.Equal("Own five", (string)read["CategoryInstance"]["Description"]);
             JToken list = _service.Get($"api/customers/{ds}/true/false/false/false/none/-1/none/none/");
             Assert.Equal(new[] { "NEW01" }, Codes(list["CustomerModelList"]));
+            // Details that fail to save are reported, not answered as a success.
+            JObject badDate = JObject.FromObject(update);
+            badDate["CustomerDetailsRelationsInstance"]["FirstContactDate"] = "1700-01-01T00:00:00";
+            Assert.False((bool)_service.Call(HttpMethod.Put, $"api/customers/{ds}/true/", badDate)["RequestSuccessful"]);
         }
 
         [Fact]

@@ -421,6 +421,9 @@ namespace ObroFen.Tests
             Assert.Equal(refusal, (string)_service.Call(HttpMethod.Put, $"api/snaglists/PROP2SI/{id}", edited)["ResponseError"]);
             Assert.Equal(refusal, (string)_service.Call(HttpMethod.Delete, $"api/snaglists/PROP2SI/{id}")["ResponseError"]);
             Assert.Equal(true, _service.Sql("DS_PROP2SI", "SELECT Completed FROM SnagListInspectionHeader WHERE SnagListInspectionID = @p0", id));
+            // An update under an open inspection's route saves that inspection, whatever ID the body carries.
+            Assert.True((bool)_service.Call(HttpMethod.Put, $"api/snaglists/PROP2SI/{lastDay}", edited)["RequestSuccessful"]);
+            Assert.Equal(true, _service.Sql("DS_PROP2SI", "SELECT Completed FROM SnagListInspectionHeader WHERE SnagListInspectionID = @p0", id));
         }
 
         [Fact]

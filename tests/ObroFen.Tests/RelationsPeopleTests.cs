@@ -130,6 +130,11 @@ namespace ObroFen.Tests
             Assert.Empty(none["ProspectModelList"]);
             Assert.True((bool)none["LastPage"]);
             AssertRefused(none["Response"], "No prospects found.");
+
+            // A page by description ends only where the description changes, so none that share it is skipped.
+            _service.Sql(db, "INSERT INTO ProspectMaster (Number, Description) VALUES ('FAY001', 'Wu'), ('GUS001', 'Wu')");
+            Assert.Equal(new[] { "DAN001", "EVE001", "FAY001", "GUS001" }, Codes(Page("none/1/none/2/none/-1/-1/-1")).OrderBy(c => c));
+            Assert.Equal(new[] { "CAT001", "BOB001" }, Codes(Page("none/1/Wu/2/none/-1/-1/-1")));
         }
 
         [Fact]
