@@ -43,8 +43,9 @@ namespace SeldeMex.Property
         }
 
         /// <summary>
-        /// Updates match on SnagListInspectionLineID; the insert returns no key, so a newly saved
-        /// line keeps an ID of 0 in memory.
+        /// Updates match on SnagListInspectionLineID within the line's own inspection, so a line of
+        /// another inspection is left alone; the insert returns no key, so a newly saved line keeps
+        /// an ID of 0 in memory.
         /// </summary>
         private string ConstructSaveQuery(bool newRecord)
         {
@@ -60,7 +61,8 @@ namespace SeldeMex.Property
             {
                 queryString = "UPDATE SnagListInspectionLines SET SnagListInspectionID = @snagListInspectionID, "
                     + "LineType = @lineType, AreaID = @areaID, AreaItemID = @areaItemID, LineNumber = @lineNumber, LineText = @lineText, "
-                    + "OptionSelected = @optionSelected, Remarks = @remarks, DamageNumber = @damageNumber WHERE SnagListInspectionLineID = @snagListInspectionLineID";
+                    + "OptionSelected = @optionSelected, Remarks = @remarks, DamageNumber = @damageNumber WHERE SnagListInspectionLineID = @snagListInspectionLineID "
+                    + "AND SnagListInspectionID = @snagListInspectionID";
             }
 
             return queryString;

@@ -424,6 +424,7 @@ namespace ObroFen.Tests
             // An update under an open inspection's route saves that inspection, whatever ID the body carries.
             Assert.True((bool)_service.Call(HttpMethod.Put, $"api/snaglists/PROP2SI/{lastDay}", edited)["RequestSuccessful"]);
             Assert.Equal(true, _service.Sql("DS_PROP2SI", "SELECT Completed FROM SnagListInspectionHeader WHERE SnagListInspectionID = @p0", id));
+            Assert.Equal(5, Rows("PROP2SI", "SELECT * FROM SnagListInspectionLines WHERE SnagListInspectionID = @p0", id).Length);
         }
 
         [Fact]
